@@ -1,0 +1,84 @@
+using LiteDB;
+using Solribex.Framework.Modelo;
+using Solribex.Framework.Modelo.Consulta;
+using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoVeiculoTeste;
+
+namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVeiculo;
+
+/// <summary>
+/// Stores vehicles in the "VeiculoBancoPackTypeless" collection, in the form made by the adapter's
+/// PackTypeless conversion; reads must use the matching PackTypeless conversion back.
+/// </summary>
+public sealed class RepositorioVeiculoLitePackTypeless : RepositorioVeiculoTeste
+{
+    private readonly ILiteCollection<VeiculoSerializadoBanco> veiculos;
+
+    public RepositorioVeiculoLitePackTypeless(LiteDatabase db)
+    {
+        veiculos = db.GetCollection<VeiculoSerializadoBanco>("VeiculoBancoPackTypeless",
+            BsonAutoId.ObjectId);
+    }
+
+    public Task Adicionar(VeiculoTeste veiculoTeste, WorkContext context = null)
+    {
+        veiculos.Insert(AdaptadorVeiculoBanco.ParaBancoPackTypeless(veiculoTeste));
+        return Task.CompletedTask;
+    }
+
+    public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext context = null)
+    {
+        // The new identity reuses the largest Id already stored instead of producing a fresh one;
+        // on an empty collection the result depends on how LiteDB's Max handles no documents.
+        var ultimaIdentidade = veiculos.Max(p => p.Id);
+        return Task.FromResult(new IdentidadeVeiculoTeste(ultimaIdentidade));
+    }
+
+    public Task Remover(IdentidadeVeiculoTeste veiculoTeste, WorkContext context = null)
+    {
+        veiculos.Delete(veiculoTeste.Valor);
+        return Task.CompletedTask;
+    }
+
+    public Task Salvar(VeiculoTeste veiculoTeste, WorkContext context = null)
+    {
+        veiculos.Update(AdaptadorVeiculoBanco.ParaBancoPackTypeless(veiculoTeste));
+        return Task.CompletedTask;
+    }
+
+    public Task<bool> Existe(IdentidadeVeiculoTeste identidade, WorkContext context = null)
+    {
+        return Task.FromResult(veiculos.Exists(p => p.Id == identidade.Valor));
+    }
+
+    public Task<bool> NomeExiste(string nome, WorkContext context = null)
+    {
+        // Always false: this back-end keeps no index by name.
+        return Task.FromResult(false);
+    }
+
+    public Task<VeiculoTeste?> Restaurar(IdentidadeVeiculoTeste identidade, WorkContext context = null)
+    {
+        var encontrado = veiculos.FindOne(p => p.Id == identidade.Valor);
+        // A missing record gives null, never an exception.
+        return Task.FromResult(encontrado != null ? AdaptadorVeiculoBanco.ParaModeloPackTypeless(encontrado) : null);
+    }
+
+    public Task<PaginaResultado<VeiculoTeste>> RestaurarTodos(int numeroPagina, int tamanhoPagina,
+        WorkContext context = null)
+    {
+        // The page number and size are ignored; every document is read and handed to the adapter.
+        var veiculosLista = veiculos.FindAll();
+        return Task.FromResult(AdaptadorVeiculoBanco.CriarPaginaResultadoDeDadosPackTypeless(veiculosLista));
+    }
+
+    public Task<long> Contar(WorkContext context = null)
+    {
+        var totalVeiculos = veiculos.Count();
+        return Task.FromResult((long)totalVeiculos);
+    }
+
+    public Task CriarEstrutura(WorkContext context = null)
+    {
+        return Task.CompletedTask;
+    }
+}

@@ -178,7 +178,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Lite
         }
 
         /// <summary>
-        /// The fixed vl values keep every record's payload the same size, so only the id-derived
+        /// The fixed dado values keep every record's payload the same size, so only the id-derived
         /// fields vary.
         /// </summary>
         VeiculoTeste CreateVeiculo()
@@ -190,14 +190,14 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Lite
                 nome: $"Veiculo {id}",
                 email: $"email_{id}@email.com",
                 idade: id,
-                vl1: 1, vl2: 2, vl3: 3, vl4: 4,
-                vl5: 5, vl6: 6, vl7: 7, vl8: 8,
-                vl9: 9, vl10: 10, vl11: 11, vl12: 12,
-                vl13: 13, vl14: 14, vl15: 15, vl16: 16,
-                vl17: 17, vl18: 18, vl19: 19, vl20: 20,
-                vl21: 21, vl22: 22, vl23: 23, vl24: 24,
-                vl25: 25, vl26: 26, vl27: 27, vl28: 28,
-                vl29: 29, vl30: 30,
+                dado1: 1, dado2: 2, dado3: 3, dado4: 4,
+                dado5: 5, dado6: 6, dado7: 7, dado8: 8,
+                dado9: 9, dado10: 10, dado11: 11, dado12: 12,
+                dado13: 13, dado14: 14, dado15: 15, dado16: 16,
+                dado17: 17, dado18: 18, dado19: 19, dado20: 20,
+                dado21: 21, dado22: 22, dado23: 23, dado24: 24,
+                dado25: 25, dado26: 26, dado27: 27, dado28: 28,
+                dado29: 29, dado30: 30,
                 estado: "SP"
             );
         }

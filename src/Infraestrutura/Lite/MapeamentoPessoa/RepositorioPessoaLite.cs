@@ -27,9 +27,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoPes
 
         public Task<IdentidadePessoa> CriarNovaIdentidade(WorkContext? context = null)
         {
-            // The maximum existing Id is returned unchanged, so callers must derive the next value
-            // themselves.
-            var novoId = pessoas.Max(p => p.Id);
+            var novoId = pessoas.Max(p => p.Id) + 1;
             return Task.FromResult(new IdentidadePessoa(novoId));
         }
 

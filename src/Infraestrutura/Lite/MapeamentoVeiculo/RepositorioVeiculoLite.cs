@@ -28,7 +28,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVei
 
         public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext context = null!)
         {
-            var proximoId = veiculos.Max(p => p.Id);
+            var proximoId = veiculos.Max(p => p.Id) + 1;
             return Task.FromResult(new IdentidadeVeiculoTeste(proximoId));
         }
 
@@ -108,7 +108,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVei
 
         public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext context = null!)
         {
-            var proximoId = veiculos.Max(p => p.Id);
+            var proximoId = veiculos.Max(p => p.Id) + 1;
             return Task.FromResult(new IdentidadeVeiculoTeste(proximoId));
         }
 

@@ -31,9 +31,8 @@ public sealed class RepositorioVeiculoLiteProtoSolribex : RepositorioVeiculoTest
 
     public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext context = null)
     {
-        // The new identity reuses the largest Id already stored instead of producing a fresh one;
-        // on an empty collection the result depends on how LiteDB's Max handles no documents.
-        var ultimaIdentidade = veiculos.Max(p => p.Id);
+        // One past the largest Id already stored; on an empty collection LiteDB's Max throws.
+        var ultimaIdentidade = veiculos.Max(p => p.Id) + 1;
         return Task.FromResult(new IdentidadeVeiculoTeste(ultimaIdentidade));
     }
 

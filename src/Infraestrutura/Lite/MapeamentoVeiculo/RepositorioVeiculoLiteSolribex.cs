@@ -39,9 +39,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVei
 
         public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext? context = null)
         {
-            // Returns the current highest Id, not the next one, so it matches an existing record
-            // unless the caller increments it.
-            var novoId = veiculos.Max(p => p.Id);
+            var novoId = veiculos.Max(p => p.Id) + 1;
             return Task.FromResult(new IdentidadeVeiculoTeste(novoId));
         }
 

@@ -1,11 +1,11 @@
 using MemoryPack;
 using MessagePack;
+using MessagePack.Resolvers;
 using ProtoBuf;
 using System.Collections;
 using System.Text.Json;
 using Solribex.Framework.Infraestrutura.Serialization;
 using Solribex.Framework.Modelo.Consulta;
-using Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Json;
 using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoVeiculoTeste;
 using Solribex.Infraestrutura.Serialization.Header;
 using Solribex.Infraestrutura.Serialization.Header.Code;
@@ -14,6 +14,8 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura;
 
 internal static class AdaptadorVeiculoBanco
 {
+    private static readonly MessagePackSerializerOptions Pack = MessagePackSerializerOptions.Standard.WithResolver(CompositeResolver.Create(GeneratedMessagePackResolver.Instance, StandardResolver.Instance));
+
     /// <summary>
     /// Copies every domain field into the flat row shape; Identidade is unwrapped to its raw Valor.
     /// Adding a field to VeiculoTeste means adding it here, in ParaModelo and in every
@@ -82,7 +84,7 @@ internal static class AdaptadorVeiculoBanco
 
     public static VeiculoSerializadoBanco ParaBancoPack(this VeiculoTeste veiculoTeste)
     {
-        return new VeiculoSerializadoBanco(veiculoTeste.Identidade.Valor, MessagePackSerializer.Serialize(veiculoTeste.ParaBanco()));
+        return new VeiculoSerializadoBanco(veiculoTeste.Identidade.Valor, MessagePackSerializer.Serialize(veiculoTeste.ParaBanco(), Pack));
     }
 
     public static VeiculoSerializadoBanco ParaBancoPackTypeless(this VeiculoTeste veiculoTeste)
@@ -198,7 +200,7 @@ internal static class AdaptadorVeiculoBanco
 
     public static VeiculoTeste ParaModeloPack(this VeiculoSerializadoBanco veiculo)
     {
-        var veiculoConvertido = MessagePackSerializer.Deserialize<VeiculoBanco>(veiculo.Entidade);
+        var veiculoConvertido = MessagePackSerializer.Deserialize<VeiculoBanco>(veiculo.Entidade, Pack);
         return new VeiculoTeste(new IdentidadeVeiculoTeste(veiculo.Id),
            veiculoConvertido.Nome,
            veiculoConvertido.Email,

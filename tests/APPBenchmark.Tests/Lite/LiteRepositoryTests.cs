@@ -70,12 +70,13 @@ public sealed class LiteRepositoryTests : IDisposable
     {
         var c = Build();
         using var db = c.Resolve<LiteDatabase>();
-        RepositorioVeiculoTeste repo = proto ? c.Resolve<RepositorioVeiculoLiteProto>() : c.Resolve<RepositorioVeiculoLite>();
+        var (lite, liteProto) = (c.Resolve<RepositorioVeiculoLite>(), c.Resolve<RepositorioVeiculoLiteProto>());
+        RepositorioVeiculoTeste repo = proto ? liteProto : lite;
         static VeiculoTeste V(int id, string nome = "Veiculo") => new(new(id), nome + id, $"v{id}@x", id,
             1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28, 29, 30.5f, "RJ");
         WorkContext semContexto = null!;
 
-        await repo.CriarEstrutura(semContexto);
+        await (proto ? liteProto.CriarEstrutura() : lite.CriarEstrutura());
         await AddInUnitOfWork<VeiculoTeste>(c, repo.Adicionar, id => V(id));
         await repo.Adicionar(V(4), semContexto);
         Assert.Equal(3, await repo.Contar(semContexto));

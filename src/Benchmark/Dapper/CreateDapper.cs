@@ -99,7 +99,7 @@ public class CreateDapper: BenchmarkBase
         SqliteConnection.ClearAllPools();
 
         // The database file is recreated empty, so the next run does not start from leftover data.
-        dbFactory.PrepareDatabaseFile("DapperRepositorio.db", recreate: true, baseDirectory: rootDir);
+        dbFactory.PrepareDatabaseFile("DapperRepositorio.db", recreate: true, dir: rootDir);
     }
 
     [Benchmark]

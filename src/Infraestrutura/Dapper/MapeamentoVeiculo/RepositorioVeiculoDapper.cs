@@ -55,10 +55,9 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Dapper.MapeamentoV
             const string sql = "select max(Id) from Veiculo";
             var tx = context.AsDbTransaction();
             IDbConnection conn = tx?.Connection ?? connection;
-            // max(Id) on an empty table returns NULL, which becomes 0. Otherwise this is the
-            // current highest Id, not an incremented one.
+            // max(Id) on an empty table returns NULL, which becomes 0; the new Id is the next one.
             var novoId = await conn.ExecuteScalarAsync<int?>(sql, transaction: tx).NoSync();
-            return new IdentidadeVeiculoTeste(novoId ?? 0);
+            return new IdentidadeVeiculoTeste((novoId ?? 0) + 1);
         }
 
         public async Task Remover(IdentidadeVeiculoTeste veiculoTeste, WorkContext? context = null)

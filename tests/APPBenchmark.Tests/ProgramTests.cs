@@ -19,6 +19,6 @@ public class ProgramTests
             Console.SetOut(original);
         }
 
-        Assert.Contains("DapperListCapacitySweep", output.ToString());
+        Assert.Contains("SelectLite", output.ToString());
     }
 }

@@ -18,37 +18,43 @@ public abstract class DapperBenchmarkBase : BenchmarkBase
         "create table if not exists Pessoa (Id int primary key, Nome text, Email text, Idade int, Estado text)";
 
     /// <summary>
-    /// Opens a connection through SqliteDbFactory (re-creating the file first) and verifies the
-    /// effective journal_mode actually took effect.
+    /// Opens a connection through SqliteDbFactory (re-creating the file first unless deleteExisting
+    /// or deleteFile is false; with createOrm, also creating the Pessoa table) and verifies the
+    /// effective journal_mode actually took effect. Options left out are SqliteOptions.Default.
     /// </summary>
     protected static (SqliteDbFactory Factory, SqliteConnection Connection) CreateConnection(
         string database,
-        SqliteOptions options,
-        bool isMobile = false)
+        SqliteOptions? options = null,
+        bool mobile = false,
+        bool deleteExisting = true,
+        bool deleteFile = true,
+        bool createOrm = false)
     {
-        var factory = new SqliteDbFactory(new SqliteFilePathFactory(isMobile), options);
+        var factory = new SqliteDbFactory(new SqliteFilePathFactory(mobile), options ?? SqliteOptions.Default);
         // On mobile the root is null and SqliteFilePathFactory resolves the location instead of
         // the working directory.
-        var root = isMobile ? null : Environment.CurrentDirectory;
-        // Passing true prepares the file afresh, so a run never sees rows left by an earlier one.
-        factory.PrepareDatabaseFile(database, true, root);
+        var root = mobile ? null : Environment.CurrentDirectory;
+        // Deleting by default prepares the file afresh, so a run never sees rows left by an earlier one.
+        factory.PrepareDatabaseFile(database, deleteExisting && deleteFile, root);
 
         var connection = factory.CreateConnection(database, root);
         VerifyJournalMode(factory, connection, database);
+        if (createOrm) CreatePessoaTable(connection);
         return (factory, connection);
     }
 
     /// <summary>
-    /// Closes the connection, removes every pooled handle and prepares the database file again.
+    /// Closes the connection, removes every pooled handle and prepares the database file again,
+    /// deleting it unless deleteDatabase is false.
     /// </summary>
-    protected static void DiscardConnection(SqliteDbFactory factory, SqliteConnection connection, string database, bool isMobile = false)
+    protected static void DiscardConnection(SqliteDbFactory factory, SqliteConnection connection, string database, bool isMobile = false, bool deleteDatabase = true)
     {
         connection.Close();
         connection.Dispose();
         // Clearing the pools releases pooled handles still holding the file, which must happen
         // before the file is prepared again.
         SqliteConnection.ClearAllPools();
-        factory.PrepareDatabaseFile(database, true, isMobile ? null : Environment.CurrentDirectory);
+        factory.PrepareDatabaseFile(database, deleteDatabase, isMobile ? null : Environment.CurrentDirectory);
     }
 
     protected static void VerifyJournalMode(SqliteDbFactory factory, SqliteConnection connection, string database)
@@ -65,12 +71,15 @@ public abstract class DapperBenchmarkBase : BenchmarkBase
             throw new InvalidOperationException($"journal_mode requested '{expected}' but effective '{actual}' in {database}");
     }
 
-    protected static List<PessoaBanco> CreatePessoas(int count, int firstId = 1)
+    /// <summary>
+    /// Builds count people with consecutive Ids starting at seed.
+    /// </summary>
+    protected static List<PessoaBanco> CreatePessoas(int count, int seed = 1)
     {
         var result = new List<PessoaBanco>(count);
         for (var i = 0; i < count; i++)
         {
-            var id = firstId + i;
+            var id = seed + i;
             result.Add(AdaptadorPessoaBanco.ParaBanco(new global::Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoPessoa.Pessoa(
                 new global::Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoPessoa.IdentidadePessoa(id),
                 $"Pessoa {id}",
@@ -91,14 +100,14 @@ public abstract class DapperBenchmarkBase : BenchmarkBase
     /// <summary>
     /// Inserts the given rows with multi-VALUES statements inside an explicit transaction and commits it.
     /// </summary>
-    protected static void Seed(SqliteConnection connection, int count, int firstId = 1)
+    protected static void Seed(SqliteConnection connection, int count, int seed = 1)
     {
         // The inserter is given 199 as its batch argument; the rows are written in one transaction
         // committed once.
         var inserter = new MultiValuesInserter(199);
         using var transaction = connection.BeginTransaction();
         // Blocks on the async insert because setup and these helpers are synchronous.
-        inserter.Insert(CreatePessoas(count, firstId), connection, transaction).GetAwaiter().GetResult();
+        inserter.Insert(CreatePessoas(count, seed), connection, transaction).GetAwaiter().GetResult();
         transaction.Commit();
     }
 

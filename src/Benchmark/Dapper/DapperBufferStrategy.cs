@@ -20,7 +20,7 @@ public class DapperBufferStrategy : DapperBenchmarkBase
     [Params(200)]
     public int Lenght {get; set;}
 
-    private Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory factory = null!;
+    private global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory factory = null!;
     private SqliteConnection connection = null!;
     private PessoaBanco[] rentedPool = null!;
     private MultiValuesInserter inserter = null!;
@@ -29,7 +29,7 @@ public class DapperBufferStrategy : DapperBenchmarkBase
     public void Setup()
     {
         (factory, connection) = CreateConnection(
-            Database, Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default, IsMobile);
+            Database, global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default, IsMobile);
         CreatePessoaTable(connection);
 
         // Rented once for the whole run; Rent may return an array longer than Lenght, so only the

@@ -35,7 +35,7 @@ public class DapperCommand : DapperBenchmarkBase
     [Params(500)]
     public int Lenght {get; set;}
 
-    private Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory factory = null!;
+    private global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory factory = null!;
     private SqliteConnection connection = null!;
     private List<PessoaBanco> pessoas = null!;
 
@@ -43,7 +43,7 @@ public class DapperCommand : DapperBenchmarkBase
     public void Setup()
     {
         (factory, connection) = CreateConnection(
-            Database, Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default, false);
+            Database, global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default, false);
         CreatePessoaTable(connection);
 
         // Built once in setup so row creation stays out of the measured insert.

@@ -17,7 +17,7 @@ public class DapperCommandFlags : DapperBenchmarkBase
     [Params(500)]
     public int Lenght { get; set; }
 
-    private Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory factory = null!;
+    private global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory factory = null!;
     private SqliteConnection connection = null!;
 
     private List<PessoaBanco> pessoas = null!;
@@ -26,7 +26,7 @@ public class DapperCommandFlags : DapperBenchmarkBase
     public void Setup()
     {
         (factory, connection) = CreateConnection(
-            Database, Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default, false);
+            Database, global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default, false);
         CreatePessoaTable(connection);
 
         // Linhas 1..Lenght, para o SELECT ter corpo

@@ -55,7 +55,7 @@ public class DapperConnection : DapperBenchmarkBase
         // profile is paired with the Singleton strategy reusing the maintenance connection.
         database = Profile.InMemory ? ":memory:" : "DapperConnection_" + Profile.Name + ".db";
 
-        var options = Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default with
+        var options = global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default with
         {
             Pooling = Profile.Pooling,
             Cache = Profile.Cache,

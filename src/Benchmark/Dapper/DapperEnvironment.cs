@@ -2,7 +2,6 @@ using BenchmarkDotNet.Attributes;
 using Dapper;
 using Microsoft.Data.Sqlite;
 using Solribex.Infraestrutura.APPBenchmark.Infraestrutura;
-using Solribex.Infraestrutura.APPBenchmark.SharedState;
 
 namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 
@@ -15,7 +14,7 @@ public class DapperEnvironment:DapperBenchmarkBase
 
     private SqliteConnection? connection;
     private SqliteConnection? keepAlive;
-    private Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory? factory;
+    private global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory? factory;
 
     private List<PessoaBanco>? pessoas;
     
@@ -37,7 +36,7 @@ public class DapperEnvironment:DapperBenchmarkBase
         if(Storage.Name=="File")
         {
             (factory, connection) =
-                CreateConnection(Storage.DataSource, Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default, false);
+                CreateConnection(Storage.DataSource, global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteOptions.Default, false);
         }
         else
         {

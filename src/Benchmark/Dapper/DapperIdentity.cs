@@ -13,7 +13,7 @@ public class DapperIdentity:DapperBenchmarkBase
     
     private const string Database = "DapperIdentity.db";
 
-    private Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory? factory;
+    private global::Solribex.Infraestrutura.Dapper.DataAccess.SqliteDbFactory? factory;
     private SqliteConnection? connection;
 
     [GlobalSetup]

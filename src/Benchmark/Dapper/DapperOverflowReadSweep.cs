@@ -65,6 +65,6 @@ public class DapperOverflowReadSweep : DapperBenchmarkBase
         // The seeding runs inside the measured time and may not fill BlobData, so the read cost
         // includes inserting.
         Seed(connection, Lenght, 1);
-        return connection.Query<dynamic>("SELECT * FROM Pessoa").AsList().Count;
+        return connection.Query("SELECT * FROM Pessoa").AsList().Count;
     }
 }

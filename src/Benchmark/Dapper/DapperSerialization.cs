@@ -2,7 +2,6 @@ using System.Data;
 using BenchmarkDotNet.Attributes;
 using Dapper;
 using Microsoft.Data.Sqlite;
-using Solribex.Infraestrutura.APPBenchmark.Benchmark.Base;
 using Solribex.Infraestrutura.APPBenchmark.Infraestrutura;
 using Solribex.Infraestrutura.Dapper.DataAccess;
 using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoVeiculoTeste;

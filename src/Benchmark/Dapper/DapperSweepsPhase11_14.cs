@@ -1,7 +1,6 @@
 using BenchmarkDotNet.Attributes;
 using Dapper;
 using Microsoft.Data.Sqlite;
-using Solribex.Infraestrutura.APPBenchmark.Benchmark.Base;
 using Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper.Strategies;
 using Solribex.Infraestrutura.APPBenchmark.Infraestrutura;
 using Solribex.Infraestrutura.Dapper.DataAccess;

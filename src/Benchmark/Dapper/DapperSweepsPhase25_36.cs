@@ -163,6 +163,12 @@ public class DapperSchemaMigrations : DapperBenchmarkBase
     [Benchmark]
     public int AddColumn() => connection!.Execute("ALTER TABLE Pessoa ADD COLUMN Telefone text");
 
+    /// <summary>
+    /// Drops the column AddColumn added, so its next invocation adds it to the original table again.
+    /// </summary>
+    [IterationCleanup(Target = nameof(AddColumn))]
+    public void DropColumn() => connection!.Execute("ALTER TABLE Pessoa DROP COLUMN Telefone");
+
     [Benchmark]
     public int ReadVersion() => connection!.ExecuteScalar<int>("PRAGMA user_version");
 }

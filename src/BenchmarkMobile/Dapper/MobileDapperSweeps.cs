@@ -49,7 +49,7 @@ public class DapperPragmaJournalModeMobile : DapperBenchmarkBase
             Name = JournalMode
         };
 
-        (_, connection) = CreateConnection($"DJMm_{JournalMode}.db", options, deleteFile: true);
+        (_, connection) = CreateConnection($"DJMm_{JournalMode}.db", options, IsMobile, deleteFile: true);
         // The table is created once; the rows come from a fixed seed, so every mode inserts the
         // same 200 rows.
         CreatePessoaTable(connection);
@@ -100,7 +100,7 @@ public class DapperRawStatementMobile : DapperBenchmarkBase
             Name = "raw_mobile"
         };
 
-        (_, connection) = CreateConnection("DRS_mobile.db", options, deleteFile: true);
+        (_, connection) = CreateConnection("DRS_mobile.db", options, IsMobile, deleteFile: true);
         CreatePessoaTable(connection);
         pessoas = CreatePessoas(Lenght, seed: 1);
     }
@@ -166,7 +166,7 @@ public class DapperBeginModeMobile : DapperBenchmarkBase
             Name = BeginMode
         };
 
-        (_, connection) = CreateConnection($"DBMm_{BeginMode}.db", options, deleteFile: true);
+        (_, connection) = CreateConnection($"DBMm_{BeginMode}.db", options, IsMobile, deleteFile: true);
         CreatePessoaTable(connection);
         pessoas = CreatePessoas(Lenght, seed: 1);
     }

@@ -76,9 +76,9 @@ namespace Dapper.AOT
             return global::Dapper.DapperAotExtensions.Command<object>(cnn, transaction, sql, global::System.Data.CommandType.Text, commandTimeout.GetValueOrDefault(), DefaultCommandFactory).QueryBuffered(param, RowFactory0.Instance);
         }
 
-        private static global::Dapper.AOT.CommandFactory<object> DefaultCommandFactory => global::Dapper.AOT.CommandFactory.Simple;
+        private static global::Dapper.CommandFactory<object> DefaultCommandFactory => global::Dapper.CommandFactory.Simple;
 
-        private sealed class RowFactory0 : global::Dapper.AOT.RowFactory<global::Solribex.Infraestrutura.APPBenchmark.Infraestrutura.PessoaBanco>
+        private sealed class RowFactory0 : global::Dapper.RowFactory<global::Solribex.Infraestrutura.APPBenchmark.Infraestrutura.PessoaBanco>
         {
             private RowFactory0() { }
             /// <summary>
@@ -190,13 +190,13 @@ namespace Dapper.AOT
             }
             internal static readonly RowFactory0 Instance = new();
         }
-        private sealed class CommandFactory0 : global::Dapper.AOT.CommandFactory<global::Solribex.Infraestrutura.APPBenchmark.Infraestrutura.PessoaBanco>
+        private sealed class CommandFactory0 : global::Dapper.CommandFactory<global::Solribex.Infraestrutura.APPBenchmark.Infraestrutura.PessoaBanco>
         {
             /// <summary>
             /// The parameters are added in the order Id, Nome, Email, Idade, Estado.
             /// UpdateParameters relies on these positions.
             /// </summary>
-            public override void AddParameters(in global::Dapper.AOT.UnifiedCommand cmd, global::Solribex.Infraestrutura.APPBenchmark.Infraestrutura.PessoaBanco args)
+            public override void AddParameters(in global::Dapper.UnifiedCommand cmd, global::Solribex.Infraestrutura.APPBenchmark.Infraestrutura.PessoaBanco args)
             {
                 var ps = cmd.Parameters;
                 {
@@ -204,7 +204,7 @@ namespace Dapper.AOT
                     typed.ParameterName = "Id";
                     typed.DbType = global::System.Data.DbType.Int32;
                     typed.Direction = global::System.Data.ParameterDirection.Input;
-                    typed.Value = global::Dapper.AOT.CommandFactory.AsValue(args.Id);
+                    typed.Value = global::Dapper.CommandFactory.AsValue(args.Id);
                     ps.Add(typed);
                 }
                 {
@@ -212,7 +212,7 @@ namespace Dapper.AOT
                     typed.ParameterName = "Nome";
                     typed.DbType = global::System.Data.DbType.String;
                     typed.Direction = global::System.Data.ParameterDirection.Input;
-                    global::Dapper.AOT.CommandFactory.SetValueWithDefaultSize(typed, args.Nome);
+                    global::Dapper.CommandFactory.SetValueWithDefaultSize(typed, args.Nome);
                     ps.Add(typed);
                 }
                 {
@@ -220,7 +220,7 @@ namespace Dapper.AOT
                     typed.ParameterName = "Email";
                     typed.DbType = global::System.Data.DbType.String;
                     typed.Direction = global::System.Data.ParameterDirection.Input;
-                    global::Dapper.AOT.CommandFactory.SetValueWithDefaultSize(typed, args.Email);
+                    global::Dapper.CommandFactory.SetValueWithDefaultSize(typed, args.Email);
                     ps.Add(typed);
                 }
                 {
@@ -228,7 +228,7 @@ namespace Dapper.AOT
                     typed.ParameterName = "Idade";
                     typed.DbType = global::System.Data.DbType.Int32;
                     typed.Direction = global::System.Data.ParameterDirection.Input;
-                    typed.Value = global::Dapper.AOT.CommandFactory.AsValue(args.Idade);
+                    typed.Value = global::Dapper.CommandFactory.AsValue(args.Idade);
                     ps.Add(typed);
                 }
                 {
@@ -236,7 +236,7 @@ namespace Dapper.AOT
                     typed.ParameterName = "Estado";
                     typed.DbType = global::System.Data.DbType.String;
                     typed.Direction = global::System.Data.ParameterDirection.Input;
-                    global::Dapper.AOT.CommandFactory.SetValueWithDefaultSize(typed, args.Estado);
+                    global::Dapper.CommandFactory.SetValueWithDefaultSize(typed, args.Estado);
                     ps.Add(typed);
                 }
             }
@@ -244,14 +244,14 @@ namespace Dapper.AOT
             /// Values are updated by index, so any change to the order in AddParameters must be
             /// repeated here.
             /// </summary>
-            public override void UpdateParameters(in global::Dapper.AOT.UnifiedCommand cmd, global::Solribex.Infraestrutura.APPBenchmark.Infraestrutura.PessoaBanco args)
+            public override void UpdateParameters(in global::Dapper.UnifiedCommand cmd, global::Solribex.Infraestrutura.APPBenchmark.Infraestrutura.PessoaBanco args)
             {
                 var ps = cmd.Parameters;
-                ps[0].Value = global::Dapper.AOT.CommandFactory.AsValue(args.Id);
-                ps[1].Value = global::Dapper.AOT.CommandFactory.AsValue(args.Nome);
-                ps[2].Value = global::Dapper.AOT.CommandFactory.AsValue(args.Email);
-                ps[3].Value = global::Dapper.AOT.CommandFactory.AsValue(args.Idade);
-                ps[4].Value = global::Dapper.AOT.CommandFactory.AsValue(args.Estado);
+                ps[0].Value = global::Dapper.CommandFactory.AsValue(args.Id);
+                ps[1].Value = global::Dapper.CommandFactory.AsValue(args.Nome);
+                ps[2].Value = global::Dapper.CommandFactory.AsValue(args.Email);
+                ps[3].Value = global::Dapper.CommandFactory.AsValue(args.Idade);
+                ps[4].Value = global::Dapper.CommandFactory.AsValue(args.Estado);
             }
             /// <summary>
             /// Lets the command be prepared.

@@ -1,5 +1,5 @@
 // Stand-in for the unavailable in-house framework (Solribex): written from its callers in this program.
-namespace Solribex.Dominio.Infraestrutura.BancoDados;
+namespace Solribex.Maquina.CasosDeUso.Cliente.Infraestrutura.DependencyInversion;
 
 /// <summary>
 /// Keeps this namespace in the assembly for the files that import it while they use nothing from

@@ -1,6 +1,7 @@
 using MessagePack;
 using MessagePack.Resolvers;
 using System.Threading;
+using Microsoft.Data.Sqlite;
 using Solribex.Framework.Infraestrutura.DependencyInversion;
 using Solribex.Framework.Infraestrutura.Serialization;
 using Solribex.Infraestrutura.APPBenchmark.Infraestrutura;

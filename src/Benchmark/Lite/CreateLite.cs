@@ -35,7 +35,7 @@ public class CreateLite : BenchmarkBase
     RepositorioVeiculoLiteProtoSolribex repositorioVeiculoProtoSolribex;
     LiteDatabase liteDb;
 
-    private Solribex.Infraestrutura.Collections.Transaction.LiteUnitOfWorkFactory liteUoW;
+    private global::Solribex.Infraestrutura.Collections.Transaction.LiteUnitOfWorkFactory liteUoW;
 
     sealed class Config : ManualConfig
     {
@@ -76,7 +76,7 @@ public class CreateLite : BenchmarkBase
         repositorioVeiculoPackTypeless = c.Resolve<RepositorioVeiculoLitePackTypeless>();
         repositorioVeiculoProto = c.Resolve<RepositorioVeiculoLiteProto>();
         repositorioVeiculoProtoSolribex = c.Resolve<RepositorioVeiculoLiteProtoSolribex>();
-        liteUoW = c.Resolve<Solribex.Infraestrutura.Collections.Transaction.LiteUnitOfWorkFactory>();
+        liteUoW = c.Resolve<global::Solribex.Infraestrutura.Collections.Transaction.LiteUnitOfWorkFactory>();
     }
 
     /// <summary>

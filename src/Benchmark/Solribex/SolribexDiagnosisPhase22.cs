@@ -102,7 +102,7 @@ public class SolribexIOPatterns : BenchmarkBase
         using (var mmf = System.IO.MemoryMappedFiles.MemoryMappedFile.CreateFromFile(
             testFilePath,
             FileMode.Create,
-            "solribex_mmap",
+            null,
             DataSize))
         using (var accessor = mmf.CreateViewAccessor(0, DataSize))
         {

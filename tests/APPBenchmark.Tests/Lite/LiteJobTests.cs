@@ -2,15 +2,20 @@ using System.Reflection;
 using LiteDB;
 using Solribex.Infraestrutura.APPBenchmark.Benchmark.Lite;
 using Solribex.Infraestrutura.APPBenchmark.Infraestrutura;
+using APPBenchmark.Tests.Jobs;
 
 namespace APPBenchmark.Tests.Lite;
 
 /// <summary>
 /// The Lite jobs run through their own classes: setup, one method, then what was stored or found.
 /// </summary>
-public class LiteJobTests
+[Collection(FixedFiles.Name)]
+public class LiteJobTests : IDisposable
 {
-    private static T Field<T>(object job, string name) =>
+    // SelectLite leaves BenchmarkIndice3.db behind.
+    public void Dispose() => FixedFiles.Clean();
+
+    internal static T Field<T>(object job, string name) =>
         (T)job.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(job)!;
 
     [Fact]

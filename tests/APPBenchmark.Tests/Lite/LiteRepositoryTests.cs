@@ -7,6 +7,7 @@ using Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVeiculo
 using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoPessoa;
 using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoVeiculoTeste;
 using Solribex.Infraestrutura.Collections.Transaction;
+using APPBenchmark.Tests.Jobs;
 
 namespace APPBenchmark.Tests.Lite;
 
@@ -71,27 +72,60 @@ public sealed class LiteRepositoryTests : IDisposable
         var c = Build();
         using var db = c.Resolve<LiteDatabase>();
         var (lite, liteProto) = (c.Resolve<RepositorioVeiculoLite>(), c.Resolve<RepositorioVeiculoLiteProto>());
-        RepositorioVeiculoTeste repo = proto ? liteProto : lite;
+        await (proto ? liteProto.CriarEstrutura() : lite.CriarEstrutura());
+        // The Proto form keeps no name to look up and always answers false.
+        await VeiculoKeepsTheContract(c, proto ? liteProto : lite, !proto);
+    }
+
+    /// <summary>
+    /// The vehicle contract on records 1, 2 and 4 (3 left uncommitted); the Lite forms ignore the
+    /// page asked for and return every record.
+    /// </summary>
+    internal static async Task VeiculoKeepsTheContract(Container c, RepositorioVeiculoTeste repo, bool nomeGuardado)
+    {
         static VeiculoTeste V(int id, string nome = "Veiculo") => new(new(id), nome + id, $"v{id}@x", id,
             1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28, 29, 30.5f, "RJ");
         WorkContext semContexto = null!;
 
-        await (proto ? liteProto.CriarEstrutura() : lite.CriarEstrutura());
         await AddInUnitOfWork<VeiculoTeste>(c, repo.Adicionar, id => V(id));
         await repo.Adicionar(V(4), semContexto);
         Assert.Equal(3, await repo.Contar(semContexto));
         Assert.Equal(5, (await repo.CriarNovaIdentidade(semContexto)).Valor);
         Assert.True(await repo.Existe(new(2), semContexto));
         Assert.False(await repo.Existe(new(3), semContexto));
-        // The Proto form keeps no name to look up and always answers false.
-        Assert.Equal(!proto, await repo.NomeExiste("Veiculo2", semContexto));
+        Assert.Equal(nomeGuardado, await repo.NomeExiste("Veiculo2", semContexto));
         Assert.False(await repo.NomeExiste("Veiculo3", semContexto));
         await repo.Salvar(V(2, "Outro"), semContexto);
         var veiculo = await repo.Restaurar(new(2), semContexto);
         Assert.Equal(("Outro2", "v2@x", 2, 1f, 30.5f, "RJ"), (veiculo.Nome, veiculo.Email, veiculo.Idade, veiculo.Dado1, veiculo.Dado30, veiculo.Estado));
         Assert.Null(await repo.Restaurar(new(3), semContexto));
         await repo.Remover(new(1), semContexto);
-        var pagina = await repo.RestaurarTodos(0, 10, semContexto);
-        Assert.Equal([2, 4], pagina.Itens.ToArray().Select(v => v.Identidade.Valor));
+        var paginas = new[] { await repo.RestaurarTodos(0, 10, semContexto), await repo.RestaurarTodos(5, 10, semContexto) };
+        Assert.All(paginas, pagina => Assert.Equal([2, 4], pagina.Itens.ToArray().Select(v => v.Identidade.Valor)));
+    }
+}
+
+/// <summary>
+/// The Lite repositories only BenchmarckContainerBuilder registers, resolved from it as the jobs do.
+/// </summary>
+[Collection(FixedFiles.Name)]
+public sealed class LiteContainerRepositoryTests : IDisposable
+{
+    public void Dispose() => FixedFiles.Clean();
+
+    [Theory]
+    [InlineData(typeof(RepositorioVeiculoLiteJson))]
+    [InlineData(typeof(RepositorioVeiculoLiteMemory))]
+    [InlineData(typeof(RepositorioVeiculoLitePack))]
+    [InlineData(typeof(RepositorioVeiculoLitePackTypeless))]
+    [InlineData(typeof(RepositorioVeiculoLiteProtoSolribex))]
+    [InlineData(typeof(RepositorioVeiculoLiteSolribex))]
+    public async Task RepositorioVeiculoKeepsTheContract(Type tipo)
+    {
+        var c = new BenchmarckContainerBuilder(false).Build();
+        using var db = c.Resolve<LiteDatabase>();
+        var repo = (RepositorioVeiculoTeste)typeof(Container).GetMethod(nameof(Container.Resolve))!.MakeGenericMethod(tipo).Invoke(c, [null])!;
+        // None of these forms keeps a name to look up.
+        await LiteRepositoryTests.VeiculoKeepsTheContract(c, repo, false);
     }
 }

@@ -7,13 +7,15 @@ using Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Solribex.MapeamentoVei
 using Solribex.Infraestrutura.APPBenchmark.Mensagens.Pessoas;
 using Solribex.Infraestrutura.APPBenchmark.Mensagens.Pessoas.Dados;
 
+using APPBenchmark.Tests.Jobs;
+
 namespace APPBenchmark.Tests.Solribex;
 
 /// <summary>
 /// CreateSolribex through its own class. BenchmarckContainerBuilder puts the database at one fixed
 /// path under ApplicationData, so the tests that build it share this collection and run one at a time.
 /// </summary>
-[Collection("BenchmarckContainerBuilder")]
+[Collection(FixedFiles.Name)]
 public class CreateSolribexTests
 {
     private static object Field(CreateSolribex job, string name) =>
@@ -47,9 +49,7 @@ public class CreateSolribexTests
         finally
         {
             job.Cleanup();
-            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Benchmark");
-            foreach (var suffix in new[] { "", "-shm", "-wal" }) File.Delete(Path.Combine(dir, "SolribexRepositorio.db" + suffix));
-            if (Directory.GetFileSystemEntries(dir).Length == 0) Directory.Delete(dir);
+            FixedFiles.Clean();
         }
     }
 }

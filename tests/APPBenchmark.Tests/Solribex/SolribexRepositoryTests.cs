@@ -1,67 +1,27 @@
-using Microsoft.Data.Sqlite;
+using APPBenchmark.Tests.Jobs;
 using Solribex.Framework.Aplicacao;
 using Solribex.Framework.Infraestrutura.DependencyInversion;
-using Solribex.Framework.Infraestrutura.Serialization;
 using Solribex.Framework.Modelo;
-using Solribex.Infraestrutura.APPBenchmark.Infraestrutura;
+using Solribex.Infraestrutura.APPBenchmark.DependencyInversion;
 using Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Solribex.MapeamentoPessoa;
 using Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Solribex.MapeamentoVeiculo;
 using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoPessoa;
 using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoVeiculoTeste;
-using Solribex.Infraestrutura.Database;
-using Solribex.Infraestrutura.Database.DependencyInversion;
-using Solribex.Infraestrutura.Database.Sqlite.DataAccess;
-using Solribex.Infraestrutura.Database.Sqlite.Microsoft.DependencyInversion;
-using Solribex.Infraestrutura.Dependency;
-using Solribex.Infraestrutura.Serialization.BinarySlim;
-using Solribex.Infraestrutura.Serialization.BinarySlim.Contract;
-using Solribex.Infraestrutura.Serialization.BinarySlim.DotNetSerialization;
-using Solribex.Infraestrutura.Serialization.BinarySlim.TypeFormatting;
-using Solribex.Infraestrutura.Serialization.Header.Code;
-using static Solribex.Infraestrutura.Dependency.ImmutableContainerBuilder;
+using Microsoft.Data.Sqlite;
 
 namespace APPBenchmark.Tests.Solribex;
 
 /// <summary>
-/// The SQL repositories through DatabaseContainerBuilder, FileSqliteContainerBuilder and the app's
-/// registrations as BenchmarckContainerBuilder composes them, on a file under a temp root.
+/// The SQL repositories through the container the program builds (BenchmarckContainerBuilder).
 /// </summary>
+[Collection(FixedFiles.Name)]
 public sealed class SolribexRepositoryTests : IDisposable
 {
-    private readonly string dir = Directory.CreateTempSubdirectory("solribex-repo").FullName;
+    public SolribexRepositoryTests() => FixedFiles.Clean();
 
-    public void Dispose() => Directory.Delete(dir, true);
+    public void Dispose() => FixedFiles.Clean();
 
-    private Container Build() => new ImmutableContainerBuilder(
-    [
-        new FileSqliteContainerBuilder(false, true, true, true),
-        new DatabaseContainerBuilder(),
-        new ImmutableContainerBuilder(Registrations()).WithAbstractions(),
-    ]).Build();
-
-    private IEnumerable<ContainerRegistration> Registrations()
-    {
-        // TypeRegistrationProvider and the header serializer stand for the app's CadastroContainerBuilder.
-        yield return CreateSingleton(new TypeRegistrationProvider());
-        yield return CreateSingleton<CodeHeaderSerializer>();
-        yield return CreateSingleton<Serializer>(x => new BinarySlimSerializer(new BinarySlimSerializerDefinition(ArrayFormat.ArrayPrefixDimensions), new DefaultContractResolver(x.Resolve<TypeRegistrationProvider>()), new TypeFormatDefinitionProvider()));
-        yield return CreateSingleton(new HeaderCodeRegistration(60000, typeof(PessoaBanco)));
-        yield return CreateSingleton(new HeaderCodeRegistration(60001, typeof(VeiculoBanco)));
-        yield return CreateSingleton<MapeamentoPessoaSolribex>();
-        yield return CreateSingleton<ModelTableMappingProvider<Pessoa, MapeamentoPessoaSolribex>>();
-        yield return CreateSingleton<AdaptadorPessoaSolribex>();
-        yield return CreateSingleton<RepositorioPessoaSolribex>();
-        yield return CreateSingleton<MapeamentoVeiculoSolribex>();
-        yield return CreateSingleton<ModelTableMappingProvider<VeiculoTeste, MapeamentoVeiculoSolribex>>();
-        yield return CreateSingleton<AdaptadorVeiculoSolribex>();
-        yield return CreateSingleton<RepositorioVeiculoTesteSolribex>();
-        yield return CreateSingleton<SqliteConnectionStringBuilder>(c =>
-        {
-            var path = c.Resolve<EnvironmentBasedSqliteFilePathFactory>().Create("SolribexRepositorio.db", dir);
-            Directory.CreateDirectory(path.BaseDirectory);
-            return new SqliteConnectionStringBuilder("Data Source=" + path.FullPath);
-        });
-    }
+    private static Container Build() => new BenchmarckContainerBuilder(false).Build();
 
     /// <summary>
     /// Adds 1 and 2 in a committed unit of work, then 3 in a second Begin of the same unit that is

@@ -8,13 +8,13 @@ namespace Solribex.Maquina.Cadastro.Infraestrutura;
 /// <summary>
 /// Registers the serialization of the records: the TypeRegistrationProvider the program's Serializer
 /// is built with, and the HeaderSerializer&lt;CodeHeader&gt; over that Serializer and every
-/// HeaderCodeRegistration the program registers.
+/// HeaderCodeRegistration the program registers. The number the program passes (1000) has no
+/// meaning known from the callers; nothing here uses it.
 /// </summary>
-public sealed class CadastroContainerBuilder(int valor)
-    : ImmutableContainerBuilder([CreateSingleton<TypeRegistrationProvider>(), CreateSingleton<CodeHeaderSerializer>().WithAbstractions()])
+public sealed class CadastroContainerBuilder : ImmutableContainerBuilder
 {
-    /// <summary>
-    /// The number the program passes (1000); its meaning is not known from the callers and nothing here uses it.
-    /// </summary>
-    public int Valor { get; } = valor;
+    public CadastroContainerBuilder(int valor)
+        : base([CreateSingleton<TypeRegistrationProvider>(), CreateSingleton<CodeHeaderSerializer>().WithAbstractions()])
+    {
+    }
 }

@@ -8,13 +8,13 @@ namespace Solribex.Maquina.CasosDeUso.Cliente.Infraestrutura.DependencyInversion
 /// <summary>
 /// Registers what the use cases run on: the Bus that sends commands to them, and the
 /// ServicoAutenticacaoDispositivo they check the requesting device with (it takes the
-/// ServicoNumeroSerieDispositivo the program registers).
+/// ServicoNumeroSerieDispositivo the program registers). The flag the program passes (false) has
+/// no meaning known from the callers; nothing here uses it.
 /// </summary>
-public sealed class MaquinaEletronicaCasosDeUsoClienteContainerBuilder(bool valor)
-    : ImmutableContainerBuilder([CreateSingleton<Bus>(), CreateSingleton<ServicoAutenticacaoDispositivo>()])
+public sealed class MaquinaEletronicaCasosDeUsoClienteContainerBuilder : ImmutableContainerBuilder
 {
-    /// <summary>
-    /// The flag the program passes (false); its meaning is not known from the callers and nothing here uses it.
-    /// </summary>
-    public bool Valor { get; } = valor;
+    public MaquinaEletronicaCasosDeUsoClienteContainerBuilder(bool valor)
+        : base([CreateSingleton<Bus>(), CreateSingleton<ServicoAutenticacaoDispositivo>()])
+    {
+    }
 }

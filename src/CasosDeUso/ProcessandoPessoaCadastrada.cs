@@ -4,6 +4,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
     using System.Threading.Tasks;
     using Solribex.Framework.Aplicacao.Messaging;
     using Solribex.Framework.Dominio.Evento;
+    using Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Solribex.MapeamentoPessoa;
     using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoPessoa;
     using Solribex.Infraestrutura.APPBenchmark.Mensagens.Pessoas.Eventos;
 

@@ -3,6 +3,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
     using System.Threading.Tasks;
     using Solribex.Framework.Aplicacao.Messaging;
     using Solribex.Framework.Dominio.Evento;
+    using Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Solribex.MapeamentoVeiculo;
     using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoVeiculoTeste;
     using Solribex.Infraestrutura.APPBenchmark.Mensagens.VeiculosTeste.Eventos;
     using System.Threading;

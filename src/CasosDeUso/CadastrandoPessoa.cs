@@ -50,6 +50,8 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
                 return AvisosPessoa.SolicitanteDesconhecido;
             else if(avisoComunicacao.HasFlag(AvisosServico.ServicoNaoAutorizado))
                 return AvisosPessoa.SolicitanteNaoPermitido;
+            else
+                return AvisosPessoa.ErroComunicacao;
 
             // The result stays Nenhum on every path that reaches storage.
             var avisos = AvisosPessoa.Nenhum;

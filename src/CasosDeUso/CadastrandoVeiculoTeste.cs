@@ -50,6 +50,8 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
                 return AvisosVeiculoTeste.SolicitanteDesconhecido;
             else if (avisoComunicacao.HasFlag(AvisosServico.ServicoNaoAutorizado))
                 return AvisosVeiculoTeste.SolicitanteNaoPermitido;
+            else
+                return AvisosVeiculoTeste.ErroComunicacao;
 
             var avisos = AvisosVeiculoTeste.Nenhum;
 

@@ -33,9 +33,9 @@ public sealed class IdentidadePessoa:IEquatable<IdentidadePessoa>,IComparable<Id
     /// <summary>
     /// Mirrors the less-than rule, so a non-null value is always greater than null.
     /// </summary>
-    public static bool operator >(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==(IdentidadePessoa?)null?0:1))>0;
+    public static bool operator >(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==(IdentidadePessoa?)null?0:-1))>0;
 
-    public static bool operator >=(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==(IdentidadePessoa?)null?0:1))>=0;
+    public static bool operator >=(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==(IdentidadePessoa?)null?0:-1))>=0;
 
     public bool Equals(IdentidadePessoa? other)
     {

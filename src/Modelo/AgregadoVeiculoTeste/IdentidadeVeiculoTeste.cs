@@ -91,11 +91,11 @@ namespace Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoVeiculoTeste
         }
         public static bool operator >(IdentidadeVeiculoTeste left, IdentidadeVeiculoTeste right)
         {
-            return (left?.CompareTo(right) ?? (right is null ? 0 : 1)) > 0;
+            return (left?.CompareTo(right) ?? (right is null ? 0 : -1)) > 0;
         }
         public static bool operator >=(IdentidadeVeiculoTeste left, IdentidadeVeiculoTeste right)
         {
-            return (left?.CompareTo(right) ?? (right is null ? 0 : 1)) >= 0;
+            return (left?.CompareTo(right) ?? (right is null ? 0 : -1)) >= 0;
         }
         #endregion
     }

@@ -74,7 +74,8 @@ public class DapperRepositorioTests
             Assert.False(await r.NomeExiste("A" + a.Valor, ctx) || await r.Existe(a, ctx));
             Assert.Null(await r.Restaurar(a, ctx));
             Assert.Equal(++kept, await r.Contar(ctx));
-            Assert.Equal(kept, (await r.RestaurarTodos(1, 10, ctx)).Itens.ToArray().Count(p => p.Nome.StartsWith('C')));
+            Assert.Equal(kept, (await r.RestaurarTodos(0, 10, ctx)).Itens.ToArray().Count(p => p.Nome.StartsWith('C')));
+            Assert.Empty((await r.RestaurarTodos(1, 10, ctx)).Itens.ToArray());
         }, ctx => r.Adicionar(new Pessoa(new(99), "X", "x@x", 9, "SP"), ctx), () => r.Contar());
     }
 
@@ -103,7 +104,8 @@ public class DapperRepositorioTests
             Assert.False(await r.NomeExiste("A" + a.Valor, ctx) || await r.Existe(a, ctx));
             Assert.Null(await r.Restaurar(a, ctx));
             Assert.Equal(++kept, await r.Contar(ctx));
-            Assert.Equal(kept, (await r.RestaurarTodos(1, 10, ctx)).Itens.ToArray().Count(v => v.Nome.StartsWith('C')));
+            Assert.Equal(kept, (await r.RestaurarTodos(0, 10, ctx)).Itens.ToArray().Count(v => v.Nome.StartsWith('C')));
+            Assert.Empty((await r.RestaurarTodos(1, 10, ctx)).Itens.ToArray());
         }, ctx => r.Adicionar(Veiculo(new(99), "X", 9), ctx), () => r.Contar());
     }
 }

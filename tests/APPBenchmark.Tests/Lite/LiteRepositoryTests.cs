@@ -47,6 +47,7 @@ public sealed class LiteRepositoryTests : IDisposable
 
         await repo.CriarEstrutura();
         Assert.Equal(0, await repo.Contar());
+        Assert.Equal(1, (await repo.CriarNovaIdentidade()).Valor);
         await AddInUnitOfWork<Pessoa>(c, repo.Adicionar, id => P(id, "Pessoa"));
         Assert.Equal(2, await repo.Contar());
         await repo.Adicionar(P(4, "Pessoa"));
@@ -62,6 +63,7 @@ public sealed class LiteRepositoryTests : IDisposable
         await repo.Remover(new(1));
         var pagina = await repo.RestaurarTodos(0, 10);
         Assert.Equal([2, 4], pagina.Itens.ToArray().Select(p => p.Identidade.Valor));
+        Assert.Equal([4], (await repo.RestaurarTodos(1, 1)).Itens.ToArray().Select(p => p.Identidade.Valor));
     }
 
     [Theory]
@@ -78,8 +80,8 @@ public sealed class LiteRepositoryTests : IDisposable
     }
 
     /// <summary>
-    /// The vehicle contract on records 1, 2 and 4 (3 left uncommitted); the Lite forms ignore the
-    /// page asked for and return every record.
+    /// The vehicle contract on records 1, 2 and 4 (3 left uncommitted), from an empty collection;
+    /// pages count from 0.
     /// </summary>
     internal static async Task VeiculoKeepsTheContract(Container c, RepositorioVeiculoTeste repo, bool nomeGuardado)
     {
@@ -87,6 +89,7 @@ public sealed class LiteRepositoryTests : IDisposable
             1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28, 29, 30.5f, "RJ");
         WorkContext semContexto = null!;
 
+        Assert.Equal(1, (await repo.CriarNovaIdentidade(semContexto)).Valor);
         await AddInUnitOfWork<VeiculoTeste>(c, repo.Adicionar, id => V(id));
         await repo.Adicionar(V(4), semContexto);
         Assert.Equal(3, await repo.Contar(semContexto));
@@ -100,8 +103,8 @@ public sealed class LiteRepositoryTests : IDisposable
         Assert.Equal(("Outro2", "v2@x", 2, 1f, 30.5f, "RJ"), (veiculo.Nome, veiculo.Email, veiculo.Idade, veiculo.Dado1, veiculo.Dado30, veiculo.Estado));
         Assert.Null(await repo.Restaurar(new(3), semContexto));
         await repo.Remover(new(1), semContexto);
-        var paginas = new[] { await repo.RestaurarTodos(0, 10, semContexto), await repo.RestaurarTodos(5, 10, semContexto) };
-        Assert.All(paginas, pagina => Assert.Equal([2, 4], pagina.Itens.ToArray().Select(v => v.Identidade.Valor)));
+        async Task<int[]> Pagina(int numero, int tamanho) => [.. (await repo.RestaurarTodos(numero, tamanho, semContexto)).Itens.ToArray().Select(v => v.Identidade.Valor)];
+        Assert.Equal([[2, 4], [2], [4], []], [await Pagina(0, 10), await Pagina(0, 1), await Pagina(1, 1), await Pagina(5, 10)]);
     }
 }
 

@@ -29,6 +29,10 @@ public class ModeloTests
         Assert.False((IdentidadeVeiculoTeste)null! < null!);
         Assert.Equal([null, 1, 5], new List<IdentidadeVeiculoTeste?> { new(5), null, new(1) }.Order().Select(i => i?.Valor));
         Assert.Equal(1, ((IComparable)new IdentidadeVeiculoTeste(1)).CompareTo(null));
+        Assert.False((IdentidadePessoa?)null > new IdentidadePessoa(0) || (IdentidadePessoa?)null >= new IdentidadePessoa(0));
+        Assert.False((IdentidadeVeiculoTeste)null! > new IdentidadeVeiculoTeste(0) || (IdentidadeVeiculoTeste)null! >= new IdentidadeVeiculoTeste(0));
+        Assert.False((PessoaMsgId?)null > new PessoaMsgId(0) || (PessoaMsgId?)null >= new PessoaMsgId(0));
+        Assert.False((VeiculoMsgId?)null > new VeiculoMsgId(0) || (VeiculoMsgId?)null >= new VeiculoMsgId(0));
     }
 
     [Fact]

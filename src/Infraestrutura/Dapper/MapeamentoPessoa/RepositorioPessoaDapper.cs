@@ -122,8 +122,8 @@ public sealed class RepositorioPessoaDapper : RepositorioPessoa, RepositorioLeit
     }
 
     /// <summary>
-    /// numeroPagina and tamanhoPagina are not used in the query; every row is read and the page
-    /// result is built from the whole set.
+    /// numeroPagina and tamanhoPagina are not used in the query; every row is read and the page,
+    /// counted from 0, is taken from the whole set.
     /// </summary>
     public async Task<PaginaResultado<Pessoa>> RestaurarTodos(int numeroPagina, int tamanhoPagina, WorkContext? context = null)
     {
@@ -131,7 +131,7 @@ public sealed class RepositorioPessoaDapper : RepositorioPessoa, RepositorioLeit
         var tx = context.AsDbTransaction();
         var conn = tx?.Connection ?? (IDbConnection)connection;
         var pessoa = await conn.QueryAsync<PessoaBanco>(sql, transaction: tx).NoSync();
-        return AdaptadorPessoaBanco.CriarPaginaResultadoDeDados(pessoa);
+        return AdaptadorPessoaBanco.CriarPaginaResultadoDeDados(pessoa.Skip(numeroPagina * tamanhoPagina).Take(tamanhoPagina));
     }
 
     public async Task<long> Contar(WorkContext? context = null)

@@ -121,13 +121,14 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Dapper.MapeamentoV
 
         public async Task<PaginaResultado<VeiculoTeste>> RestaurarTodos(int numeroPagina, int tamanhoPagina, WorkContext? context = null)
         {
-            // There is no LIMIT or OFFSET, so the paging arguments do not reduce the rows read.
+            // There is no LIMIT or OFFSET, so every row is read and the page, counted from 0, is
+            // taken from them.
             const string sql = $"select {SelectColumns} from Veiculo";
 
             var tx = context.AsDbTransaction();
             IDbConnection conn = tx?.Connection ?? connection;
             var veiculo = await conn.QueryAsync<VeiculoBanco>(sql, transaction: tx).NoSync();
-            return AdaptadorVeiculoBanco.CriarPaginaResultadoDeDados(veiculo);
+            return AdaptadorVeiculoBanco.CriarPaginaResultadoDeDados(veiculo.Skip(numeroPagina * tamanhoPagina).Take(tamanhoPagina));
         }
 
         public async Task<long> Contar(WorkContext? context = null)

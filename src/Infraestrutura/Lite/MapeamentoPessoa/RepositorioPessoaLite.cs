@@ -27,7 +27,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoPes
 
         public Task<IdentidadePessoa> CriarNovaIdentidade(WorkContext? context = null)
         {
-            var novoId = pessoas.Max(p => p.Id) + 1;
+            var novoId = (pessoas.Count() == 0 ? 0 : pessoas.Max(p => p.Id)) + 1;
             return Task.FromResult(new IdentidadePessoa(novoId));
         }
 
@@ -66,8 +66,8 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoPes
 
         public Task<PaginaResultado<Pessoa>> RestaurarTodos(int numeroPagina, int tamanhoPagina, WorkContext? context = null)
         {
-            // Every document is loaded, and the paging arguments are ignored.
-            var pessoasBanco = pessoas.FindAll();
+            // Only the requested page is loaded, counting pages from 0.
+            var pessoasBanco = pessoas.Find(Query.All(), numeroPagina * tamanhoPagina, tamanhoPagina);
             return Task.FromResult(AdaptadorPessoaBanco.CriarPaginaResultadoDeDados(pessoasBanco));
         }
 

@@ -28,7 +28,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVei
 
         public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext context = null!)
         {
-            var proximoId = veiculos.Max(p => p.Id) + 1;
+            var proximoId = (veiculos.Count() == 0 ? 0 : veiculos.Max(p => p.Id)) + 1;
             return Task.FromResult(new IdentidadeVeiculoTeste(proximoId));
         }
 
@@ -66,7 +66,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVei
 
         public Task<PaginaResultado<VeiculoTeste>> RestaurarTodos(int numeroPagina, int tamanhoPagina, WorkContext context = null!)
         {
-            var veiculosEncontrados = veiculos.FindAll();
+            var veiculosEncontrados = veiculos.Find(Query.All(), numeroPagina * tamanhoPagina, tamanhoPagina);
             return Task.FromResult(AdaptadorVeiculoBanco.CriarPaginaResultadoDeDados(veiculosEncontrados));
         }
 
@@ -108,7 +108,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVei
 
         public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext context = null!)
         {
-            var proximoId = veiculos.Max(p => p.Id) + 1;
+            var proximoId = (veiculos.Count() == 0 ? 0 : veiculos.Max(p => p.Id)) + 1;
             return Task.FromResult(new IdentidadeVeiculoTeste(proximoId));
         }
 
@@ -144,7 +144,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVei
 
         public Task<PaginaResultado<VeiculoTeste>> RestaurarTodos(int numeroPagina, int tamanhoPagina, WorkContext context = null!)
         {
-            var veiculosEncontrados = veiculos.FindAll();
+            var veiculosEncontrados = veiculos.Find(Query.All(), numeroPagina * tamanhoPagina, tamanhoPagina);
 
             return Task.FromResult(AdaptadorVeiculoBanco.CriarPaginaResultadoDeDadosJson(veiculosEncontrados));
         }

@@ -27,8 +27,8 @@ public sealed class RepositorioVeiculoLiteProto : RepositorioVeiculoTeste
 
     public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext context = null)
     {
-        // One past the largest Id already stored; on an empty collection LiteDB's Max throws.
-        var ultimaIdentidade = veiculos.Max(p => p.Id) + 1;
+        // One past the largest Id already stored; an empty collection starts at 1.
+        var ultimaIdentidade = (veiculos.Count() == 0 ? 0 : veiculos.Max(p => p.Id)) + 1;
         return Task.FromResult(new IdentidadeVeiculoTeste(ultimaIdentidade));
     }
 
@@ -65,8 +65,8 @@ public sealed class RepositorioVeiculoLiteProto : RepositorioVeiculoTeste
     public Task<PaginaResultado<VeiculoTeste>> RestaurarTodos(int numeroPagina, int tamanhoPagina,
         WorkContext context = null)
     {
-        // The page number and size are ignored; every document is read and handed to the adapter.
-        var veiculosLista = veiculos.FindAll();
+        // Only the requested page is read, counting pages from 0, and handed to the adapter.
+        var veiculosLista = veiculos.Find(Query.All(), numeroPagina * tamanhoPagina, tamanhoPagina);
         return Task.FromResult(AdaptadorVeiculoBanco.CriarPaginaResultadoDeDadosProto(veiculosLista));
     }
 

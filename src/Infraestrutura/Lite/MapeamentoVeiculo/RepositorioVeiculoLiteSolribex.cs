@@ -39,7 +39,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVei
 
         public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext? context = null)
         {
-            var novoId = veiculos.Max(p => p.Id) + 1;
+            var novoId = (veiculos.Count() == 0 ? 0 : veiculos.Max(p => p.Id)) + 1;
             return Task.FromResult(new IdentidadeVeiculoTeste(novoId));
         }
 
@@ -79,8 +79,8 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoVei
 
         public Task<PaginaResultado<VeiculoTeste>> RestaurarTodos(int numeroPagina, int tamanhoPagina, WorkContext? context = null)
         {
-            // Reads the whole collection; the page number and page size are not applied.
-            var veiculosBanco = veiculos.FindAll();
+            // Reads only the requested page, counting pages from 0.
+            var veiculosBanco = veiculos.Find(Query.All(), numeroPagina * tamanhoPagina, tamanhoPagina);
             return Task.FromResult(AdaptadorVeiculoBanco.CriarPaginaResultadoDeDadosSolribex(veiculosBanco, serializer));
         }
 

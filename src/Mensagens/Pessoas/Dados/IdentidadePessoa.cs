@@ -54,8 +54,8 @@ public class IdentidadePessoa : IEquatable<IdentidadePessoa>, IComparable<Identi
     /// </summary>
     public static bool operator <(IdentidadePessoa? left, IdentidadePessoa? right) => (left?.CompareTo(right) ?? ((right == null) ? 0 : -1)) < 0;
     public static bool operator <=(IdentidadePessoa? left, IdentidadePessoa? right) => (left?.CompareTo(right) ?? ((right == null) ? 0 : -1)) <= 0;
-    public static bool operator >(IdentidadePessoa? left, IdentidadePessoa? right) => (left?.CompareTo(right) ?? ((right == null) ? 0 : 1)) > 0;
-    public static bool operator >=(IdentidadePessoa? left, IdentidadePessoa? right) => (left?.CompareTo(right) ?? ((right == null) ? 0 : 1)) >= 0;
+    public static bool operator >(IdentidadePessoa? left, IdentidadePessoa? right) => (left?.CompareTo(right) ?? ((right == null) ? 0 : -1)) > 0;
+    public static bool operator >=(IdentidadePessoa? left, IdentidadePessoa? right) => (left?.CompareTo(right) ?? ((right == null) ? 0 : -1)) >= 0;
 
     public override bool Equals(object? obj)
     {

@@ -62,9 +62,9 @@ public class IdentidadeVeiculoTeste : IEquatable<IdentidadeVeiculoTeste>,
 
     public static bool operator <=(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==(IdentidadeVeiculoTeste?)null?0:-1))<=0;
 
-    public static bool operator >(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==(IdentidadeVeiculoTeste?)null?0:1))>0;
+    public static bool operator >(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==(IdentidadeVeiculoTeste?)null?0:-1))>0;
 
-    public static bool operator >=(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==(IdentidadeVeiculoTeste?)null?0:1))>=0;
+    public static bool operator >=(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==(IdentidadeVeiculoTeste?)null?0:-1))>=0;
 
     /// <summary>
     /// A non-identity object, or null, becomes null through the cast and so compares unequal.

@@ -51,7 +51,7 @@ public class DapperMassiveSweep : DapperBenchmarkBase
     public int Insert()
     {
         // LIÇÃO: One: a single transaction for all the inserts, run by the inserter.
-        // Autocommit: each row is executed by Dapper without a transaction.
+        // Autocommit: the inserter runs without a transaction, one commit per command.
         if (this.Transaction == TxMode.One)
         {
             // In One mode the inserter gets the transaction and commits nothing itself; the commit
@@ -65,13 +65,9 @@ public class DapperMassiveSweep : DapperBenchmarkBase
             return result;
         }
 
-        // In Autocommit mode the chosen Inserter is never called, so for that mode every strategy
-        // measures the same Dapper loop.
-        var totalSync = 0;
-        foreach (var pessoa in this.pessoas)
-        {
-            totalSync += this.connection.Execute(SqlInsert, pessoa);
-        }
+        // In Autocommit mode the chosen Inserter runs with no transaction, so each of its commands
+        // commits on its own.
+        var totalSync = this.Inserter.Insert(this.pessoas, this.connection, null!).GetAwaiter().GetResult();
 
         return totalSync;
     }

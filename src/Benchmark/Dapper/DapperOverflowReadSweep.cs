@@ -14,6 +14,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 [BenchmarkCategory("Dapper", "Sweep", "Fase23")]
 public class DapperOverflowReadSweep : DapperBenchmarkBase
 {
+    private SqliteDbFactory factory = null!;
     private SqliteConnection connection = null!;
     private List<PessoaBanco> pessoas = null!;
 
@@ -26,7 +27,7 @@ public class DapperOverflowReadSweep : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        (_, connection) = CreateConnection(
+        (factory, connection) = CreateConnection(
             $"DOR_{RowSize}.db",
             SqliteOptions.Default with { Profile = SqlitePragmaProfile.Realistic, PageSize = 4096, Name = "overflow" });
 
@@ -39,6 +40,20 @@ public class DapperOverflowReadSweep : DapperBenchmarkBase
     [IterationSetup]
     public void IterationSetup()
         => connection.Execute("delete from Pessoa");
+
+    /// <summary>
+    /// Stores every row with its payload before each ReadWithPayload iteration, outside the
+    /// measured time.
+    /// </summary>
+    [IterationSetup(Target = nameof(ReadWithPayload))]
+    public void SeedWithPayload()
+    {
+        IterationSetup();
+        InsertWithPayload();
+    }
+
+    [GlobalCleanup]
+    public void Cleanup() => DiscardConnection(factory, connection, $"DOR_{RowSize}.db");
 
     [Benchmark]
     public int InsertWithPayload()
@@ -62,9 +77,7 @@ public class DapperOverflowReadSweep : DapperBenchmarkBase
     [Benchmark]
     public int ReadWithPayload()
     {
-        // The seeding runs inside the measured time and may not fill BlobData, so the read cost
-        // includes inserting.
-        Seed(connection, Lenght, 1);
+        // SeedWithPayload stored every row with its BlobData, so only the read is measured.
         return connection.Query("SELECT * FROM Pessoa").AsList().Count;
     }
 }

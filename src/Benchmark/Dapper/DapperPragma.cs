@@ -53,9 +53,8 @@ public class DapperPragma : DapperBenchmarkBase
         };
         (this.factory, this.connection) = CreateConnection($"DapperPragma_{options.Name}.db", options);
         CreatePessoaTable(this.connection);
-        // Ten times Lenght is created: InsertAutocommit uses only the first Lenght rows, but
-        // InsertBatch inserts the whole list.
-        this.pessoas = CreatePessoas(this.Lenght * 10);
+        // Lenght rows are created, and both methods insert them all, so their times compare.
+        this.pessoas = CreatePessoas(this.Lenght);
     }
 
     [IterationSetup]
@@ -85,8 +84,7 @@ public class DapperPragma : DapperBenchmarkBase
     {
         var total = 0;
         using var transaction = this.connection.BeginTransaction();
-        // InsertBatch writes Lenght * 10 rows against InsertAutocommit's Lenght; the two times are
-        // not compared per row.
+        // InsertBatch writes the same Lenght rows as InsertAutocommit, in one transaction.
         foreach (var pessoa in this.pessoas)
         {
             total += this.connection.Execute(Sql, pessoa, transaction);

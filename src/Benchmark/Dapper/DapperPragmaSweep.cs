@@ -9,7 +9,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 [BenchmarkCategory("Dapper","Sweep","Pragma")]
 public class DapperPragmaSweep : DapperBenchmarkBase
 {
-    private const string SqlInsert = "insert into Pessoa (Id, Nome, Email, Idade, Estado) values (?, ?, ?, ?, ?)";
+    private const string SqlInsert = "insert into Pessoa (Id, Nome, Email, Idade, Estado) values (@Id, @Nome, @Email, @Idade, @Estado)";
 
     private SqliteDbFactory factory = null!;
     private SqliteConnection connection = null!;

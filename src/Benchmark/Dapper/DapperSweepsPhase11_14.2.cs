@@ -125,7 +125,7 @@ public class DapperBeginModeSweep : DapperBenchmarkBase
         // a connection with an open transaction to name it.
         using var tx = connection.BeginTransaction();
         foreach(var p in pessoas)
-            total += connection.Execute("insert into Pessoa (Id, Nome, Email, Idade, Estado) values (?, ?, ?, ?, ?)", p, tx);
+            total += connection.Execute("insert into Pessoa (Id, Nome, Email, Idade, Estado) values (@Id, @Nome, @Email, @Idade, @Estado)", p, tx);
         tx.Commit();
         return total;
     }
@@ -139,7 +139,7 @@ public class DapperBeginModeSweep : DapperBenchmarkBase
         // attached.
         connection.Execute("BEGIN " + BeginMode);
         foreach(var p in pessoas)
-            total += connection.Execute("insert into Pessoa (Id, Nome, Email, Idade, Estado) values (?, ?, ?, ?, ?)", p);
+            total += connection.Execute("insert into Pessoa (Id, Nome, Email, Idade, Estado) values (@Id, @Nome, @Email, @Idade, @Estado)", p);
         // Without this COMMIT the transaction stays open and the next iteration's BEGIN fails.
         connection.Execute("COMMIT");
         return total;

@@ -189,6 +189,17 @@ public class DapperSchemaOptimization : DapperBenchmarkBase
     public void IterationSetup()
         => TruncatePessoaTable(connection);
 
+    /// <summary>
+    /// Empties the table and inserts every person again before each ReadById iteration, so the
+    /// lookup finds its row.
+    /// </summary>
+    [IterationSetup(Target = nameof(ReadById))]
+    public void SeedForRead()
+    {
+        IterationSetup();
+        InsertRawTransaction(connection, pessoas);
+    }
+
     [Benchmark]
     public int InsertRaw()
         => InsertRawTransaction(connection, pessoas);
@@ -199,8 +210,7 @@ public class DapperSchemaOptimization : DapperBenchmarkBase
         // Uses the middle Id, for example 1000 of 2000, so the lookup does not land at either end
         // of the key range.
         int id = pessoas[pessoas.Count / 2].Id;
-        // The table is emptied before each iteration and ReadById never inserts, so this query can
-        // find zero rows.
+        // SeedForRead fills the table before each iteration, so this query finds one row.
         return connection.Query<PessoaBanco>("SELECT * FROM Pessoa WHERE Id = @Id", new { Id = id }).AsList().Count;
     }
 }

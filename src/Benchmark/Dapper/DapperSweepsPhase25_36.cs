@@ -242,13 +242,13 @@ public class DapperOrmSpectrum : DapperBenchmarkBase
         // One command and one set of parameters are created and reused for every row. Only the
         // values change per row.
         using var cmd = connection!.CreateCommand();
-        // The placeholders are positional, so the parameter names are not matched against the SQL.
-        cmd.CommandText = "insert into Pessoa (Id, Nome, Email, Idade, Estado) values (?, ?, ?, ?, ?)";
-        var pId = cmd.Parameters.Add("?Id", Microsoft.Data.Sqlite.SqliteType.Integer);
-        var pNome = cmd.Parameters.Add("?Nome", Microsoft.Data.Sqlite.SqliteType.Text);
-        var pEmail = cmd.Parameters.Add("?Email", Microsoft.Data.Sqlite.SqliteType.Text);
-        var pIdade = cmd.Parameters.Add("?Idade", Microsoft.Data.Sqlite.SqliteType.Integer);
-        var pEstado = cmd.Parameters.Add("?Estado", Microsoft.Data.Sqlite.SqliteType.Text);
+        // The placeholders are named, and each parameter binds to the placeholder of its name.
+        cmd.CommandText = "insert into Pessoa (Id, Nome, Email, Idade, Estado) values (@Id, @Nome, @Email, @Idade, @Estado)";
+        var pId = cmd.Parameters.Add("@Id", Microsoft.Data.Sqlite.SqliteType.Integer);
+        var pNome = cmd.Parameters.Add("@Nome", Microsoft.Data.Sqlite.SqliteType.Text);
+        var pEmail = cmd.Parameters.Add("@Email", Microsoft.Data.Sqlite.SqliteType.Text);
+        var pIdade = cmd.Parameters.Add("@Idade", Microsoft.Data.Sqlite.SqliteType.Integer);
+        var pEstado = cmd.Parameters.Add("@Estado", Microsoft.Data.Sqlite.SqliteType.Text);
         int r = 0;
         // All rows go in one transaction, matching the Dapper method so only the mapping cost
         // differs.

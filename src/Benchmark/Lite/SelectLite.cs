@@ -62,10 +62,10 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Lite
         }
 
         [Benchmark]
-        public void BuscarComIndice() => pessoasComIndice.FindOne(p => p.Email == "email_1@exemplo.com");
+        public void BuscarComIndice() => pessoasComIndice.FindOne(p => p.Email == "email_1@email.com");
 
         [Benchmark]
-        public void BuscarSemIndice() => pessoasSemIndice.FindOne(p => p.Email == "email_1@exemplo.com");
+        public void BuscarSemIndice() => pessoasSemIndice.FindOne(p => p.Email == "email_1@email.com");
 
         public void Dispose()
         {

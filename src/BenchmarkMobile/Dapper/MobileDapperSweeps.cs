@@ -138,7 +138,7 @@ public class DapperRawStatementMobile : DapperBenchmarkBase
 [BenchmarkCategory("Dapper", "Mobile", "Sweep", "Fase13")]
 public class DapperBeginModeMobile : DapperBenchmarkBase
 {
-    private const string SqlInsert = "insert into Pessoa (Id, Nome, Email, Idade, Estado) values (?, ?, ?, ?, ?)";
+    private const string SqlInsert = "insert into Pessoa (Id, Nome, Email, Idade, Estado) values (@Id, @Nome, @Email, @Idade, @Estado)";
 
     /// <summary>
     /// The mode is also used in the file name, giving each mode a fresh database.

@@ -17,7 +17,7 @@ public class DapperPragmaTests
         var b = new DapperPragma { Profile = DapperPragma.Profiles.First(), PageSize = 16384, Lenght = 3 };
         b.Setup();
         b.IterationSetup();
-        Assert.Equal(30, b.InsertBatch());
+        Assert.Equal(3, b.InsertBatch());
         Assert.Equal(16384, DapperDb.Scalar("DapperPragma_Safe_16384.db", "pragma page_size"));
         b.Cleanup();
     }
@@ -66,6 +66,8 @@ public class DapperPragmaTests
         b.Setup();
         b.IterationSetup();
         Assert.Equal(5, b.InsertRawOne());
+        b.IterationSetup();
+        Assert.Equal(5, b.InsertAutocommit());
         b.Cleanup();
         Assert.True(File.Exists(DapperDb.Path("DPS_OFF_wal.db")));
         b.Setup();
@@ -109,6 +111,13 @@ public class DapperPragmaTests
         journal.IterationSetup();
         Assert.Equal(5, journal.InsertRawOne());
         Assert.True(File.Exists(DapperDb.Path("DJMm_memory.db", DapperDb.MobileDir)));
+
+        var begin = new DapperBeginModeMobile { BeginMode = "EXCLUSIVE", Lenght = 5 };
+        begin.Setup();
+        begin.IterationSetup();
+        Assert.Equal(5, begin.BeginStandard());
+        begin.IterationSetup();
+        Assert.Equal(5, begin.BeginExplicit());
     }
 
     [Fact]

@@ -88,7 +88,8 @@ public class DapperReadTests
         b.IterationSetup();
         Assert.Equal(5, b.InsertWithPayload());
         Assert.Equal(5 * 4096, DapperDb.Scalar("DOR_4096.db", "select sum(length(BlobData)) from Pessoa"));
-        b.IterationSetup();
-        Assert.Equal(5, b.ReadWithPayload());
+        Assert.Equal(5, DapperDb.Iteration(b, nameof(b.ReadWithPayload)));
+        Assert.Equal(5 * 4096, DapperDb.Scalar("DOR_4096.db", "select sum(length(BlobData)) from Pessoa"));
+        b.Cleanup();
     }
 }

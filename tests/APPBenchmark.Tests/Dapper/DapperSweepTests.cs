@@ -29,6 +29,14 @@ public class DapperSweepTests
         Assert.Equal(5, async.Async());
         Assert.Equal(5, DapperDb.Rows("DAS_sweep.db"));
         Assert.Equal(7, new DapperListCapacitySweep { Lenght = 7 }.WithCapacity());
+
+        var begin = new DapperBeginModeSweep { BeginMode = "IMMEDIATE", Lenght = 5 };
+        begin.Setup();
+        begin.IterationSetup();
+        Assert.Equal(5, begin.BeginStandard());
+        begin.IterationSetup();
+        Assert.Equal(5, begin.BeginExplicit());
+        Assert.Equal(5, DapperDb.Scalar("DBM_IMMEDIATE.db", "select count(*) from Pessoa where Nome is not null"));
     }
 
     [Fact]
@@ -44,6 +52,9 @@ public class DapperSweepTests
         strict.IterationSetup();
         Assert.Equal(5, strict.InsertRaw());
         Assert.Equal(1, strict.ReadById());
+        var read = new DapperSchemaOptimization { Schema = "default", Lenght = 5 };
+        read.Setup();
+        Assert.Equal(1, DapperDb.Iteration(read, nameof(read.ReadById)));
 
         var buffering = new DapperDoubleBuffering { Lenght = 150 };
         buffering.Setup();
@@ -109,5 +120,7 @@ public class DapperSweepTests
         orm.IterationSetup();
         Assert.Equal(5, orm.Dapper());
         Assert.Equal(5, DapperDb.Rows("DOS_sweep.db"));
+        orm.IterationSetup();
+        Assert.Equal(5, orm.AdoNetRaw());
     }
 }

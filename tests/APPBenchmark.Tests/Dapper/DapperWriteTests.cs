@@ -1,6 +1,9 @@
+using BenchmarkDotNet.Running;
 using Dapper;
 using Microsoft.Data.Sqlite;
 using Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
+using Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper.Strategies;
+using Solribex.Infraestrutura.APPBenchmark.Infraestrutura;
 using Solribex.Infraestrutura.APPBenchmark.BenchmarkMobile.Dapper;
 using Solribex.Infraestrutura.Dapper.DataAccess;
 
@@ -26,6 +29,16 @@ internal static class DapperDb
     }
 
     public static long Rows(string file, string table = "Pessoa", string? dir = null) => Scalar(file, $"select count(*) from {table}", dir);
+
+    /// <summary>
+    /// One iteration as BenchmarkDotNet runs it: the iteration setup it joins to the method, then the method.
+    /// </summary>
+    public static object? Iteration(object job, string method)
+    {
+        var descriptor = BenchmarkConverter.TypeToBenchmarks(job.GetType()).BenchmarksCases.First(c => c.Descriptor.WorkloadMethod.Name == method).Descriptor;
+        descriptor.IterationSetupMethod?.Invoke(job, null);
+        return descriptor.WorkloadMethod.Invoke(job, null);
+    }
 }
 
 public class DapperWriteTests
@@ -156,14 +169,35 @@ public class DapperWriteTests
         b.Cleanup();
     }
 
+    private sealed class RecordingInserter : PessoaInserter
+    {
+        public List<SqliteTransaction?> Transactions { get; } = [];
+
+        public string Name => "Recording";
+
+        public Task<int> Insert(IReadOnlyList<PessoaBanco> pessoas, SqliteConnection connection, SqliteTransaction transaction)
+        {
+            Transactions.Add(transaction);
+            return new SyncInserter().Insert(pessoas, connection, transaction);
+        }
+    }
+
     [Fact]
-    public void DapperMassiveSweepInsertsInOneTransaction()
+    public void DapperMassiveSweepInsertsThroughTheChosenInserterInEachMode()
     {
         var b = new DapperMassiveSweep { Lenght = 5, Pragma = DapperMassiveSweep.PragmaProfiles.First(), Inserter = DapperMassiveSweep.Inserters.Last(), Transaction = DapperMassiveSweep.TxMode.One };
         b.Setup();
         b.IterationSetup();
         Assert.Equal(5, b.Insert());
         b.Cleanup();
+
+        var inserter = new RecordingInserter();
+        var autocommit = new DapperMassiveSweep { Lenght = 5, Pragma = DapperMassiveSweep.PragmaProfiles.First(), Inserter = inserter, Transaction = DapperMassiveSweep.TxMode.Autocommit };
+        autocommit.Setup();
+        autocommit.IterationSetup();
+        Assert.Equal(5, autocommit.Insert());
+        Assert.Equal([null], inserter.Transactions);
+        autocommit.Cleanup();
     }
 
     [Fact]

@@ -19,7 +19,6 @@ public class DapperMassiveSweep : DapperBenchmarkBase
     private Microsoft.Data.Sqlite.SqliteConnection connection = null!;
     private List<PessoaBanco> pessoas = null!;
     private string dbName = null!;
-    private const string SqlInsert = "insert into Pessoa (Id, Nome, Email, Idade, Estado) values (@Id, @Nome, @Email, @Idade, @Estado)";
 
     /// <summary>
     /// LIÇÃO: PRAGMA profiles applied to the connection, each built from SqliteOptions.Default.

@@ -18,14 +18,12 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
         public static IdentidadePessoa CriarDado(this Modelo.AgregadoPessoa.IdentidadePessoa modelo)
         {
             Requires.NotNull(modelo, nameof(modelo));
-            var identidadeMsg = new IdentidadePessoa(modelo.Valor);
-            return identidadeMsg;
+            return new IdentidadePessoa(modelo.Valor);
         }
         public static Modelo.AgregadoPessoa.IdentidadePessoa CriarModelo(this IdentidadePessoa dado)
         {
             Requires.NotNull(dado, nameof(dado));
-            var identidadeMsg = new Modelo.AgregadoPessoa.IdentidadePessoa(dado.Valor);
-            return identidadeMsg;
+            return new Modelo.AgregadoPessoa.IdentidadePessoa(dado.Valor);
         }
 
         /// <summary>

@@ -17,14 +17,12 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
         public static IdentidadeVeiculoTeste CriarDado(this Modelo.AgregadoVeiculoTeste.IdentidadeVeiculoTeste modelo)
         {
             Requires.NotNull(modelo, nameof(modelo));
-            var identidadeMsg = new IdentidadeVeiculoTeste(modelo.Valor);
-            return identidadeMsg;
+            return new IdentidadeVeiculoTeste(modelo.Valor);
         }
         public static Modelo.AgregadoVeiculoTeste.IdentidadeVeiculoTeste CriarModelo(this IdentidadeVeiculoTeste dado)
         {
             Requires.NotNull(dado, nameof(dado));
-            var identidadeMsg = new Modelo.AgregadoVeiculoTeste.IdentidadeVeiculoTeste(dado.Valor);
-            return identidadeMsg;
+            return new Modelo.AgregadoVeiculoTeste.IdentidadeVeiculoTeste(dado.Valor);
         }
         /// <summary>
         /// Converts each element with CriarDado, so a null vehicle fails its NotNull check.

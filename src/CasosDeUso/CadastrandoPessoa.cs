@@ -22,15 +22,15 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
     internal sealed class CadastrandoPessoa : CommandHandler<CadastrarPessoa, AvisosPessoa>
     {
         private readonly ServicoAutenticacaoDispositivo servicoAutenticacao;
-        private readonly RepositorioPessoaSolribex repositorioPessoaLite;
+        private readonly RepositorioPessoaSolribex repositorioPessoaSolribex;
 
         public CadastrandoPessoa(
             ServicoAutenticacaoDispositivo servicoAutenticacao,
-            RepositorioPessoaSolribex repositorioPessoaLite
+            RepositorioPessoaSolribex repositorioPessoaSolribex
             )
         {
             this.servicoAutenticacao = servicoAutenticacao;
-            this.repositorioPessoaLite = repositorioPessoaLite;
+            this.repositorioPessoaSolribex = repositorioPessoaSolribex;
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
 
             // Any exception from the repository propagates, so no event is published for that
             // person.
-            await this.repositorioPessoaLite.Adicionar(pessoa).WithSync();
+            await this.repositorioPessoaSolribex.Adicionar(pessoa).WithSync();
             var evento = new OperadorCadastrado(request.PessoaMsg);
             eventPublisher.Publish(evento);
             return avisos;

@@ -22,15 +22,15 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
     internal sealed class CadastrandoVeiculoTeste : CommandHandler<CadastrarVeiculoTeste, AvisosVeiculoTeste>
     {
         private readonly ServicoAutenticacaoDispositivo servicoAutenticacao;
-        private readonly RepositorioVeiculoTesteSolribex repositorioVeiculoLiteSolribex;
+        private readonly RepositorioVeiculoTesteSolribex repositorioVeiculoTesteSolribex;
 
         public CadastrandoVeiculoTeste(
             ServicoAutenticacaoDispositivo servicoAutenticacao,
-            RepositorioVeiculoTesteSolribex repositorioVeiculoLiteSolribex
+            RepositorioVeiculoTesteSolribex repositorioVeiculoTesteSolribex
             )
         {
             this.servicoAutenticacao = servicoAutenticacao;
-            this.repositorioVeiculoLiteSolribex = repositorioVeiculoLiteSolribex;
+            this.repositorioVeiculoTesteSolribex = repositorioVeiculoTesteSolribex;
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.CasosDeUso
                 request.VeiculoTesteMsg.Estado);
 
             // An exception here skips the publish below.
-            await this.repositorioVeiculoLiteSolribex.Adicionar(veiculo).WithSync();
+            await this.repositorioVeiculoTesteSolribex.Adicionar(veiculo).WithSync();
             // The event carries the incoming message, not a message rebuilt from the stored model.
             var evento = new VeiculoTesteCadastrado(request.VeiculoTesteMsg);
             eventPublisher.Publish(evento);

@@ -18,24 +18,24 @@ public sealed class IdentidadePessoa:IEquatable<IdentidadePessoa>,IComparable<Id
 
     public int Valor { get; }
 
-    public static bool operator !=(IdentidadePessoa? left,IdentidadePessoa? right) => !object.Equals((object?)left,(object?)right);
+    public static bool operator !=(IdentidadePessoa? left,IdentidadePessoa? right) => !object.Equals(left,right);
 
-    public static bool operator ==(IdentidadePessoa? left,IdentidadePessoa? right) => object.Equals((object?)left,(object?)right);
+    public static bool operator ==(IdentidadePessoa? left,IdentidadePessoa? right) => object.Equals(left,right);
 
     /// <summary>
     /// A null left side counts as less than any non-null right side, and two nulls compare as 0.
     /// For example, null &lt; id(3) is true, and null &lt; null is false.
     /// </summary>
-    public static bool operator <(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==(IdentidadePessoa?)null?0:-1))<0;
+    public static bool operator <(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==null?0:-1))<0;
 
-    public static bool operator <=(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==(IdentidadePessoa?)null?0:-1))<=0;
+    public static bool operator <=(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==null?0:-1))<=0;
 
     /// <summary>
     /// Mirrors the less-than rule, so a non-null value is always greater than null.
     /// </summary>
-    public static bool operator >(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==(IdentidadePessoa?)null?0:-1))>0;
+    public static bool operator >(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==null?0:-1))>0;
 
-    public static bool operator >=(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==(IdentidadePessoa?)null?0:-1))>=0;
+    public static bool operator >=(IdentidadePessoa? left,IdentidadePessoa? right) => (left?.CompareTo(other:right)??(right==null?0:-1))>=0;
 
     public bool Equals(IdentidadePessoa? other)
     {

@@ -58,13 +58,13 @@ public class IdentidadeVeiculoTeste : IEquatable<IdentidadeVeiculoTeste>,
     /// Ordering treats null as the smallest value, consistent with CompareTo returning 1 for a null
     /// other.
     /// </summary>
-    public static bool operator <(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==(IdentidadeVeiculoTeste?)null?0:-1))<0;
+    public static bool operator <(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==null?0:-1))<0;
 
-    public static bool operator <=(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==(IdentidadeVeiculoTeste?)null?0:-1))<=0;
+    public static bool operator <=(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==null?0:-1))<=0;
 
-    public static bool operator >(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==(IdentidadeVeiculoTeste?)null?0:-1))>0;
+    public static bool operator >(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==null?0:-1))>0;
 
-    public static bool operator >=(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==(IdentidadeVeiculoTeste?)null?0:-1))>=0;
+    public static bool operator >=(IdentidadeVeiculoTeste? left,IdentidadeVeiculoTeste? right) => (left?.CompareTo(other:right)??(right==null?0:-1))>=0;
 
     /// <summary>
     /// A non-identity object, or null, becomes null through the cast and so compares unequal.

@@ -27,17 +27,17 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura
             return new(new(pessoa.Id), pessoa.Nome, pessoa.Email, pessoa.Idade, pessoa.Estado);
         }
 
-        public static PaginaResultado<Pessoa> CriarPaginaResultadoDeDados(this IEnumerable<PessoaBanco> paginaResultado)
+        public static PaginaResultado<Pessoa> CriarPaginaResultadoDeDados(this IEnumerable<PessoaBanco> dados)
         {
             // A null sequence is treated as empty, giving a page with no items instead of
             // throwing.
-            paginaResultado ??= [];
+            dados ??= [];
             // The page is always built with 0 and true, whatever the number of rows passed in.
-            return new PaginaResultado<Pessoa>(paginaResultado.ToMemory().ParaModelo(), 0, true);
+            return new PaginaResultado<Pessoa>(dados.ToMemory().ParaModelo(), 0, true);
         }
-        public static ReadOnlyMemory<Pessoa> ParaModelo(this ReadOnlyMemory<PessoaBanco> clientes)
+        public static ReadOnlyMemory<Pessoa> ParaModelo(this ReadOnlyMemory<PessoaBanco> pessoas)
         {
-            return clientes.ConvertAll(ParaModelo);
+            return pessoas.ConvertAll(ParaModelo);
         }
     }
 }

@@ -221,8 +221,7 @@ internal static class AdaptadorVeiculoBanco
     {
         // The identity stored in the blob is used as is; the row's Id is never consulted on this
         // path.
-        var result = MessagePackSerializer.Typeless.Deserialize(veiculo.Entidade);
-        return (VeiculoTeste)result;
+        return (VeiculoTeste)MessagePackSerializer.Typeless.Deserialize(veiculo.Entidade);
     }
 
     public static VeiculoTeste ParaModeloProto(this VeiculoSerializadoBanco veiculo)
@@ -287,60 +286,60 @@ internal static class AdaptadorVeiculoBanco
     /// <summary>
     /// A null sequence is treated as empty and yields a page with no items rather than throwing.
     /// </summary>
-    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDados(this IEnumerable<VeiculoBanco> paginaResultado)
+    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDados(this IEnumerable<VeiculoBanco> dados)
     {
-        paginaResultado ??= [];
+        dados ??= [];
 
         // The trailing arguments are constants, so every page built here reports the same values
         // regardless of how many rows were read.
-        return new PaginaResultado<VeiculoTeste>(paginaResultado.ToMemory().ParaModelo(), 0, true);
+        return new PaginaResultado<VeiculoTeste>(dados.ToMemory().ParaModelo(), 0, true);
     }
-    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosJson(this IEnumerable<VeiculoSerializadoBanco> paginaResultado)
+    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosJson(this IEnumerable<VeiculoSerializadoBanco> dados)
     {
-        paginaResultado ??= [];
+        dados ??= [];
 
-        return new PaginaResultado<VeiculoTeste>(paginaResultado.ToMemory().ParaModeloJson(), 0, true);
+        return new PaginaResultado<VeiculoTeste>(dados.ToMemory().ParaModeloJson(), 0, true);
     }
-    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosMemory(this IEnumerable<VeiculoSerializadoBanco> paginaResultado)
+    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosMemory(this IEnumerable<VeiculoSerializadoBanco> dados)
     {
-        paginaResultado ??= [];
+        dados ??= [];
 
-        return new PaginaResultado<VeiculoTeste>(paginaResultado.ToMemory().ParaModeloMemory(), 0, true);
-    }
-
-    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosPack(this IEnumerable<VeiculoSerializadoBanco> paginaResultado)
-    {
-        paginaResultado ??= [];
-
-        return new PaginaResultado<VeiculoTeste>(paginaResultado.ToMemory().ParaModeloPack(), 0, true);
+        return new PaginaResultado<VeiculoTeste>(dados.ToMemory().ParaModeloMemory(), 0, true);
     }
 
-    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosPackTypeless(this IEnumerable<VeiculoSerializadoBanco> paginaResultado)
+    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosPack(this IEnumerable<VeiculoSerializadoBanco> dados)
     {
-        paginaResultado ??= [];
+        dados ??= [];
 
-        return new PaginaResultado<VeiculoTeste>(paginaResultado.ToMemory().ParaModeloPackTypeless(), 0, true);
+        return new PaginaResultado<VeiculoTeste>(dados.ToMemory().ParaModeloPack(), 0, true);
     }
 
-    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosProto(this IEnumerable<VeiculoSerializadoBanco> paginaResultado)
+    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosPackTypeless(this IEnumerable<VeiculoSerializadoBanco> dados)
     {
-        paginaResultado ??= [];
+        dados ??= [];
 
-        return new PaginaResultado<VeiculoTeste>(paginaResultado.ToMemory().ParaModeloProto(), 0, true);
+        return new PaginaResultado<VeiculoTeste>(dados.ToMemory().ParaModeloPackTypeless(), 0, true);
     }
 
-    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosProtoSolribex(this IEnumerable<VeiculoSerializadoBanco> paginaResultado, SerializerBinary serializer)
+    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosProto(this IEnumerable<VeiculoSerializadoBanco> dados)
     {
-        paginaResultado ??= [];
+        dados ??= [];
 
-        return new PaginaResultado<VeiculoTeste>(paginaResultado.ToMemory().ParaModeloProtoSolribex(serializer), 0, true);
+        return new PaginaResultado<VeiculoTeste>(dados.ToMemory().ParaModeloProto(), 0, true);
     }
 
-    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosSolribex(this IEnumerable<VeiculoSerializadoBanco> paginaResultado, HeaderSerializer<CodeHeader> serializer)
+    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosProtoSolribex(this IEnumerable<VeiculoSerializadoBanco> dados, SerializerBinary serializer)
     {
-        paginaResultado ??= [];
+        dados ??= [];
 
-        return new PaginaResultado<VeiculoTeste>(paginaResultado.ToMemory().ParaModeloSolribex(serializer), 0, true);
+        return new PaginaResultado<VeiculoTeste>(dados.ToMemory().ParaModeloProtoSolribex(serializer), 0, true);
+    }
+
+    public static PaginaResultado<VeiculoTeste> CriarPaginaResultadoDeDadosSolribex(this IEnumerable<VeiculoSerializadoBanco> dados, HeaderSerializer<CodeHeader> serializer)
+    {
+        dados ??= [];
+
+        return new PaginaResultado<VeiculoTeste>(dados.ToMemory().ParaModeloSolribex(serializer), 0, true);
     }
 
     #region Memory
@@ -349,37 +348,37 @@ internal static class AdaptadorVeiculoBanco
     /// Same-length conversion: element i of the result comes from element i of the input, so row
     /// order is kept.
     /// </summary>
-    public static ReadOnlyMemory<VeiculoTeste> ParaModelo(this ReadOnlyMemory<VeiculoBanco> clientes)
+    public static ReadOnlyMemory<VeiculoTeste> ParaModelo(this ReadOnlyMemory<VeiculoBanco> veiculos)
     {
-        return clientes.ConvertAll(ParaModelo);
+        return veiculos.ConvertAll(ParaModelo);
     }
     /// <summary>
     /// Filled by index into a pre-sized array, which keeps the input order and allocates once; an
     /// empty input gives an empty result.
     /// </summary>
-    public static ReadOnlyMemory<VeiculoTeste> ParaModeloJson(this ReadOnlyMemory<VeiculoSerializadoBanco> clientes)
+    public static ReadOnlyMemory<VeiculoTeste> ParaModeloJson(this ReadOnlyMemory<VeiculoSerializadoBanco> veiculos)
     {
-        var span = clientes.Span;
-        var memory = new VeiculoTeste[clientes.Length];
+        var span = veiculos.Span;
+        var memory = new VeiculoTeste[veiculos.Length];
         for (int i = 0; i < memory.Length; i++)
             memory[i] = span[i].ParaModeloJson();
 
         return new ReadOnlyMemory<VeiculoTeste>(memory);
     }
-    public static ReadOnlyMemory<VeiculoTeste> ParaModeloMemory(this ReadOnlyMemory<VeiculoSerializadoBanco> clientes)
+    public static ReadOnlyMemory<VeiculoTeste> ParaModeloMemory(this ReadOnlyMemory<VeiculoSerializadoBanco> veiculos)
     {
-        var span = clientes.Span;
-        var memory = new VeiculoTeste[clientes.Length];
+        var span = veiculos.Span;
+        var memory = new VeiculoTeste[veiculos.Length];
         for (int i = 0; i < memory.Length; i++)
             memory[i] = span[i].ParaModeloMemory();
 
         return new ReadOnlyMemory<VeiculoTeste>(memory);
     }
 
-    public static ReadOnlyMemory<VeiculoTeste> ParaModeloPack(this ReadOnlyMemory<VeiculoSerializadoBanco> clientes)
+    public static ReadOnlyMemory<VeiculoTeste> ParaModeloPack(this ReadOnlyMemory<VeiculoSerializadoBanco> veiculos)
     {
-        var span = clientes.Span;
-        var memory = new VeiculoTeste[clientes.Length];
+        var span = veiculos.Span;
+        var memory = new VeiculoTeste[veiculos.Length];
         for (int i = 0; i < memory.Length; i++)
             memory[i] = span[i].ParaModeloPack();
 
@@ -390,30 +389,30 @@ internal static class AdaptadorVeiculoBanco
     /// A blob that does not hold a VeiculoTeste stops the whole batch at the first bad element with
     /// an invalid cast.
     /// </summary>
-    public static ReadOnlyMemory<VeiculoTeste> ParaModeloPackTypeless(this ReadOnlyMemory<VeiculoSerializadoBanco> clientes)
+    public static ReadOnlyMemory<VeiculoTeste> ParaModeloPackTypeless(this ReadOnlyMemory<VeiculoSerializadoBanco> veiculos)
     {
-        var span = clientes.Span;
-        var memory = new VeiculoTeste[clientes.Length];
+        var span = veiculos.Span;
+        var memory = new VeiculoTeste[veiculos.Length];
         for (int i = 0; i < memory.Length; i++)
             memory[i] = span[i].ParaModeloPackTypeless();
 
         return new ReadOnlyMemory<VeiculoTeste>(memory);
     }
 
-    public static ReadOnlyMemory<VeiculoTeste> ParaModeloProto(this ReadOnlyMemory<VeiculoSerializadoBanco> clientes)
+    public static ReadOnlyMemory<VeiculoTeste> ParaModeloProto(this ReadOnlyMemory<VeiculoSerializadoBanco> veiculos)
     {
-        var span = clientes.Span;
-        var memory = new VeiculoTeste[clientes.Length];
+        var span = veiculos.Span;
+        var memory = new VeiculoTeste[veiculos.Length];
         for (int i = 0; i < memory.Length; i++)
             memory[i] = span[i].ParaModeloProto();
 
         return new ReadOnlyMemory<VeiculoTeste>(memory);
     }
 
-    public static ReadOnlyMemory<VeiculoTeste> ParaModeloProtoSolribex(this ReadOnlyMemory<VeiculoSerializadoBanco> clientes, SerializerBinary serializer)
+    public static ReadOnlyMemory<VeiculoTeste> ParaModeloProtoSolribex(this ReadOnlyMemory<VeiculoSerializadoBanco> veiculos, SerializerBinary serializer)
     {
-        var span = clientes.Span;
-        var memory = new VeiculoTeste[clientes.Length];
+        var span = veiculos.Span;
+        var memory = new VeiculoTeste[veiculos.Length];
         for (int i = 0; i < memory.Length; i++)
             memory[i] = span[i].ParaModeloProtoSolribex(serializer);
 
@@ -424,10 +423,10 @@ internal static class AdaptadorVeiculoBanco
     /// A single record with an unexpected type code aborts the whole conversion through the
     /// exception thrown by ParaModeloSolribex.
     /// </summary>
-    public static ReadOnlyMemory<VeiculoTeste> ParaModeloSolribex(this ReadOnlyMemory<VeiculoSerializadoBanco> clientes, HeaderSerializer<CodeHeader> serializer)
+    public static ReadOnlyMemory<VeiculoTeste> ParaModeloSolribex(this ReadOnlyMemory<VeiculoSerializadoBanco> veiculos, HeaderSerializer<CodeHeader> serializer)
     {
-        var span = clientes.Span;
-        var memory = new VeiculoTeste[clientes.Length];
+        var span = veiculos.Span;
+        var memory = new VeiculoTeste[veiculos.Length];
         for (int i = 0; i < memory.Length; i++)
             memory[i] = span[i].ParaModeloSolribex(serializer);
 

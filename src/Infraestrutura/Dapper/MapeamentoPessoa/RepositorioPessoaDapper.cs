@@ -130,8 +130,8 @@ public sealed class RepositorioPessoaDapper : RepositorioPessoa, RepositorioLeit
         var sql = "select Id, Nome, Email, Idade, Estado from Pessoa";
         var tx = context.AsDbTransaction();
         var conn = tx?.Connection ?? (IDbConnection)connection;
-        var pessoa = await conn.QueryAsync<PessoaBanco>(sql, transaction: tx).NoSync();
-        return AdaptadorPessoaBanco.CriarPaginaResultadoDeDados(pessoa.Skip(numeroPagina * tamanhoPagina).Take(tamanhoPagina));
+        var pessoas = await conn.QueryAsync<PessoaBanco>(sql, transaction: tx).NoSync();
+        return AdaptadorPessoaBanco.CriarPaginaResultadoDeDados(pessoas.Skip(numeroPagina * tamanhoPagina).Take(tamanhoPagina));
     }
 
     public async Task<long> Contar(WorkContext? context = null)

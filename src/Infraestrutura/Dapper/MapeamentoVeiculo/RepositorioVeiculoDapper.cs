@@ -56,8 +56,8 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Dapper.MapeamentoV
             var tx = context.AsDbTransaction();
             IDbConnection conn = tx?.Connection ?? connection;
             // max(Id) on an empty table returns NULL, which becomes 0; the new Id is the next one.
-            var novoId = await conn.ExecuteScalarAsync<int?>(sql, transaction: tx).NoSync();
-            return new IdentidadeVeiculoTeste((novoId ?? 0) + 1);
+            var maiorId = await conn.ExecuteScalarAsync<int?>(sql, transaction: tx).NoSync();
+            return new IdentidadeVeiculoTeste((maiorId ?? 0) + 1);
         }
 
         public async Task Remover(IdentidadeVeiculoTeste veiculoTeste, WorkContext? context = null)
@@ -127,8 +127,8 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Dapper.MapeamentoV
 
             var tx = context.AsDbTransaction();
             IDbConnection conn = tx?.Connection ?? connection;
-            var veiculo = await conn.QueryAsync<VeiculoBanco>(sql, transaction: tx).NoSync();
-            return AdaptadorVeiculoBanco.CriarPaginaResultadoDeDados(veiculo.Skip(numeroPagina * tamanhoPagina).Take(tamanhoPagina));
+            var veiculos = await conn.QueryAsync<VeiculoBanco>(sql, transaction: tx).NoSync();
+            return AdaptadorVeiculoBanco.CriarPaginaResultadoDeDados(veiculos.Skip(numeroPagina * tamanhoPagina).Take(tamanhoPagina));
         }
 
         public async Task<long> Contar(WorkContext? context = null)
@@ -136,8 +136,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Dapper.MapeamentoV
             const string sql = "select count(*) from Veiculo";
             var tx = context.AsDbTransaction();
             IDbConnection conn = tx?.Connection ?? connection;
-            var quantidade = await conn.ExecuteScalarAsync<long>(sql, transaction: tx).NoSync();
-            return quantidade;
+            return await conn.ExecuteScalarAsync<long>(sql, transaction: tx).NoSync();
         }
         
         public async Task CriarEstrutura(WorkContext? context = null)

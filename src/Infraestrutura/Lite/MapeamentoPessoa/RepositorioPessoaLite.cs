@@ -46,16 +46,14 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Lite.MapeamentoPes
 
         public Task<bool> Existe(IdentidadePessoa identidade, WorkContext? context = null)
         {
-            var pessoa = pessoas.Exists(p => p.Id == identidade.Valor);
-            return Task.FromResult(pessoa);
+            return Task.FromResult(pessoas.Exists(p => p.Id == identidade.Valor));
         }
 
         /// <inheritdoc/>
         public Task<bool> NomeExiste(string nome, WorkContext? context = null)
         {
             // Compares the name exactly as given, across all stored people.
-            var pessoa = pessoas.Exists(p => p.Nome == nome);
-            return Task.FromResult(pessoa);
+            return Task.FromResult(pessoas.Exists(p => p.Nome == nome));
         }
 
         public Task<Pessoa?> Restaurar(IdentidadePessoa identidade, WorkContext? context = null)

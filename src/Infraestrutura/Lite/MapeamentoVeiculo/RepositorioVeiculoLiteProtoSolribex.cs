@@ -32,8 +32,8 @@ public sealed class RepositorioVeiculoLiteProtoSolribex : RepositorioVeiculoTest
     public Task<IdentidadeVeiculoTeste> CriarNovaIdentidade(WorkContext context = null)
     {
         // One past the largest Id already stored; an empty collection starts at 1.
-        var ultimaIdentidade = (veiculos.Count() == 0 ? 0 : veiculos.Max(p => p.Id)) + 1;
-        return Task.FromResult(new IdentidadeVeiculoTeste(ultimaIdentidade));
+        var proximoId = (veiculos.Count() == 0 ? 0 : veiculos.Max(p => p.Id)) + 1;
+        return Task.FromResult(new IdentidadeVeiculoTeste(proximoId));
     }
 
     public Task Remover(IdentidadeVeiculoTeste veiculoTeste, WorkContext context = null)

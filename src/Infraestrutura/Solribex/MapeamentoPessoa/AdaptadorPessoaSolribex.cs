@@ -17,23 +17,21 @@ internal sealed class AdaptadorPessoaSolribex
       ObjectToDatabaseAdapter<Pessoa>,
       ObjectToDatabaseAdapter<IdentidadePessoa>
 {
-    public static IdentidadePessoa GetIdentidade(MappedDbDataReader reader, string pessoa)
-        => new(reader.GetInt32(pessoa));
+    public static IdentidadePessoa GetIdentidade(MappedDbDataReader reader, string coluna)
+        => new(reader.GetInt32(coluna));
 
     /// <summary>
     /// Name, email and state are read as non-null strings; age is read as Int32.
     /// </summary>
     public Pessoa FromDataReader(MappedDbDataReader reader)
     {
-        Pessoa pessoa = new(
+        return new Pessoa(
             GetIdentidade(reader, MapeamentoPessoaSolribex.Identidade),
             reader.GetNotNullString(MapeamentoPessoaSolribex.Nome),
             reader.GetNotNullString(MapeamentoPessoaSolribex.Email),
             reader.GetInt32(MapeamentoPessoaSolribex.Idade),
             reader.GetNotNullString(MapeamentoPessoaSolribex.Estado)
         );
-
-        return pessoa;
     }
 
     public IEnumerable<DbParameterDefinition> ToDbParameters(IdentidadePessoa value)

@@ -69,7 +69,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Solribex.Mapeament
             createTableFactory,
             createTableIndexesFactory,
             existsFactory,
-            nameExistsFactory!,
+            nameExistsFactory,
             countAllFactory,
             insertOneFactory,
             findOneFactory,
@@ -109,7 +109,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Solribex.Mapeament
              int tamanhoPagina = 100,
              WorkContext? context = null)
         {
-            PaginaResultado<Pessoa> paginaResultado = await
+            return await
                 restaurarComFiltroQuery.Execute
                 (new FindAllWithCriteriaRequest(
                         CriarFiltroIdentidadePessoa(identidade),
@@ -117,8 +117,6 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Solribex.Mapeament
                         numeroPagina,
                         tamanhoPagina), context)
                 .NoSync();
-
-            return paginaResultado;
         }
 
         /// <summary>
@@ -144,7 +142,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Infraestrutura.Solribex.Mapeament
         private static MatchCriteriaCollection CriarFiltroIdentidadePessoa(
             IdentidadePessoa identidade)
         {
-            return MatchCriteriaFactory.ColumnEqualsTo("id", identidade.Valor);
+            return MatchCriteriaFactory.ColumnEqualsTo(MapeamentoPessoaSolribex.Identidade, identidade.Valor);
         }
     }
 }

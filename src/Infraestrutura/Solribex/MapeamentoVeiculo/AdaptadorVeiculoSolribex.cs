@@ -19,8 +19,8 @@ internal sealed class AdaptadorVeiculoSolribex
       ObjectToDatabaseAdapter<VeiculoTeste>,
       ObjectToDatabaseAdapter<IdentidadeVeiculoTeste>
 {
-    public static IdentidadeVeiculoTeste GetIdentidade(MappedDbDataReader reader, string veiculo)
-        => new(reader.GetInt32(veiculo));
+    public static IdentidadeVeiculoTeste GetIdentidade(MappedDbDataReader reader, string coluna)
+        => new(reader.GetInt32(coluna));
 
     /// <summary>
     /// Rebuilds a vehicle from the serialized column; the identity comes from its own column, not

@@ -112,7 +112,7 @@ public sealed class RepositorioVeiculoTesteSolribex
     /// </summary>
     public async Task<PaginaResultado<VeiculoTeste>> RestaurarPorVeiculo(IdentidadeVeiculoTeste identidade, int numeroPagina, int tamanhoPagina = 100, WorkContext? context = null)
     {
-        PaginaResultado<VeiculoTeste> paginaResultado = await restaurarComFiltroQuery.Execute(
+        return await restaurarComFiltroQuery.Execute(
             new FindAllWithCriteriaRequest(
                 CriarFiltroIdentidadeVeiculo(identidade),
                 default,
@@ -121,8 +121,6 @@ public sealed class RepositorioVeiculoTesteSolribex
             ),
             context
         ).NoSync();
-
-        return paginaResultado;
     }
 
     /// <summary>

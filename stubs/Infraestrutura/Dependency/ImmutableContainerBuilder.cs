@@ -47,6 +47,4 @@ public class ImmutableContainerBuilder : ContainerBuilder
     /// generics of the same arity (e.g. typeof(X&lt;&gt;), typeof(XImpl&lt;&gt;)), one instance per closed type.
     /// </summary>
     public static ContainerRegistration CreateSingleton(Type service, Type implementation) => new(service, implementation, null, true);
-
-    public static ContainerRegistration CreateTransient(Type service, Type implementation) => new(service, implementation, null, false);
 }

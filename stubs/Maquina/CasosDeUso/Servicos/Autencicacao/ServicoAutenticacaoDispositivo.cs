@@ -8,10 +8,10 @@ namespace Solribex.Maquina.CasosDeUso.Servicos.Autencicacao;
 /// serial number ServicoNumeroSerieDispositivo gives), are authorised; any other is answered
 /// SolicitanteDesconhecido.
 /// </summary>
-public sealed class ServicoAutenticacaoDispositivo(ServicoNumeroSerieDispositivo numeroSerie)
+public sealed class ServicoAutenticacaoDispositivo(ServicoNumeroSerieDispositivo servicoNumeroSerie)
 {
     public Task<ResultadoServico<bool>> AutorizacaoDispositivo(IdentidadeDispositivo solicitante, CancellationToken ct) =>
-        Task.FromResult(solicitante == IdentidadeDispositivo.Servidor || solicitante.NumeroSerie == numeroSerie.NumeroSerie
+        Task.FromResult(solicitante == IdentidadeDispositivo.Servidor || solicitante.NumeroSerie == servicoNumeroSerie.NumeroSerie
             ? ResultadoServico<bool>.Sucesso(true)
             : ResultadoServico<bool>.Falha(AvisosServico.SolicitanteDesconhecido));
 }

@@ -23,7 +23,7 @@ public class DapperPragmaTests
     }
 
     [Fact]
-    public void DapperPragmaPhase10InsertsUnderEachPragmaOverride()
+    public void DapperPragmaSettingsInsertUnderEachPragmaOverride()
     {
         var journal = new DapperPragmaJournalMode { JournalMode = "persist", Lenght = 5 };
         journal.Setup();

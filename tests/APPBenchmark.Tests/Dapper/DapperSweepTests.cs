@@ -6,7 +6,7 @@ namespace APPBenchmark.Tests.Dapper;
 public class DapperSweepTests
 {
     [Fact]
-    public void DapperSweepsPhase11_14InsertThroughPreparedCommandsAndReturning()
+    public void DapperInsertStatementSweepsInsertThroughPreparedCommandsAndReturning()
     {
         var raw = new DapperRawStatementSweep { Lenght = 5 };
         raw.Setup();
@@ -21,7 +21,7 @@ public class DapperSweepTests
     }
 
     [Fact]
-    public void DapperSweepsPhase11_14_2InsertAsyncAndFillLists()
+    public void DapperDesignChoiceSweepsInsertAsyncAndFillLists()
     {
         var async = new DapperAsyncSweep { Lenght = 5 };
         async.Setup();
@@ -40,7 +40,7 @@ public class DapperSweepTests
     }
 
     [Fact]
-    public void DapperSweepsPhase12_18SerializeAndStoreInEachSchema()
+    public void DapperAllocationAndSchemaSweepsSerializeAndStoreInEachSchema()
     {
         var pooling = new DapperSerializationPooling { Lenght = 5 };
         pooling.Setup();
@@ -65,7 +65,7 @@ public class DapperSweepTests
     }
 
     [Fact]
-    public void DapperSweepsPhase23_28GroupSortAndCompress()
+    public void DapperQueryAndCompressionSweepsGroupSortAndCompress()
     {
         var group = new DapperCteGroupBySweep { Lenght = 10 };
         group.Setup();
@@ -84,7 +84,7 @@ public class DapperSweepTests
     }
 
     [Fact]
-    public void DapperSweepsPhase25_36BackUpMigrateAndInsert()
+    public void DapperOperationalSweepsBackUpMigrateAndInsert()
     {
         var gc = new DapperGcLatencyModes { Lenght = 5 };
         gc.Setup();

@@ -4,7 +4,7 @@ using static APPBenchmark.Tests.Lite.LiteJobTests;
 namespace APPBenchmark.Tests.Jobs;
 
 /// <summary>
-/// The phase 2.2 file jobs: setup, one method, then the bytes on disk.
+/// The SolribexDiagnosis file jobs: setup, one method, then the bytes on disk.
 /// </summary>
 public class SolribexDiagnosisTests
 {

@@ -10,7 +10,7 @@ using Solribex.Infraestrutura.Dapper.DataAccess;
 namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 
 /// <summary>
-/// FASE 12-18 - Sweeps de alocação, sincronização, schema e gravação em lotes.
+/// Sweeps de alocação, sincronização, schema e gravação em lotes.
 ///
 ///   DapperSerializationPooling   JSON em array novo por item contra
 ///                                ArrayBufferWriter reaproveitado

@@ -74,7 +74,7 @@ public class DapperAot : DapperBenchmarkBase
     public int ReadManual()
     {
         int c = 0;
-        // Referˆncia mˆnima: cursor ADO.NET puro, sem qualquer mat‚ria Dapper
+        // Referência mínima: cursor ADO.NET puro, sem qualquer matéria Dapper
         using var cmd = connection.CreateCommand();
         cmd.CommandText = SqlSelect;
         using var reader = cmd.ExecuteReader();

@@ -8,7 +8,7 @@ using Solribex.Infraestrutura.Dapper.DataAccess;
 namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 
 /// <summary>
-/// LIÇÃO: SELECT mapping benchmark. The same SELECT is materialized in different ways, isolating the cost
+/// SELECT mapping benchmark. The same SELECT is materialized in different ways, isolating the cost
 /// of converting columns into objects: Dapper POCO without TypeMap, POCO with TypeMap ([Column] +
 /// CustomPropertyTypeMap), dynamic, ValueTuple, a hand-written DataReader loop and an IL.Emit mapper.
 /// It also compares reading a DateTimeOffset stored as ISO text through a TypeHandler with reading an
@@ -133,20 +133,20 @@ public class DapperMapping : DapperBenchmarkBase
     public void Cleanup() => DiscardConnection(factory, connection, Database);
 
     /// <summary>
-    /// LIÇÃO: reference SELECT — Dapper POCO without TypeMap.
+    /// Reference SELECT — Dapper POCO without TypeMap.
     /// </summary>
     [Benchmark(Baseline = true)]
     public int QueryPoco() => connection.Query<PessoaReadDefault>(SqlSelect, new { Rows = this.Rows }).Count();
 
     /// <summary>
-    /// LIÇÃO: Dapper POCO WITH TypeMap (CustomPropertyTypeMap, mapping by the <c>[Column]</c> attribute).
+    /// Dapper POCO WITH TypeMap (CustomPropertyTypeMap, mapping by the <c>[Column]</c> attribute).
     /// The projection is the same as <c>QueryPoco</c>; the delta is the cost of the TypeMap.
     /// </summary>
     [Benchmark]
     public int QueryTypeMap() => connection.Query<PessoaReadTypeMap>(SqlSelect, new { Rows = this.Rows }).Count();
 
     /// <summary>
-    /// LIÇÃO: dynamic rows — each column is read through runtime binding.
+    /// Dynamic rows — each column is read through runtime binding.
     /// </summary>
     [Benchmark]
     public int QueryDynamic()
@@ -163,20 +163,20 @@ public class DapperMapping : DapperBenchmarkBase
     }
 
     /// <summary>
-    /// LIÇÃO: Dapper into a ValueTuple, no POCO (positional mapping, no attributes).
+    /// Dapper into a ValueTuple, no POCO (positional mapping, no attributes).
     /// </summary>
     [Benchmark]
     public int QueryValueTuple() => connection.Query<(int Id, string Nome, string Email, int Idade, string Estado)>(SqlSelect, new { Rows = this.Rows }).Count();
 
     /// <summary>
-    /// LIÇÃO: TypeHandler — DateTimeOffset stored as ISO text and converted by the registered handler
+    /// TypeHandler — DateTimeOffset stored as ISO text and converted by the registered handler
     /// while materializing the POCO.
     /// </summary>
     [Benchmark]
     public int QueryWithTypeHandler() => connection.Query<PessoaReadHandler>("select Id, Nome, Created from PessoaCreated limit @Rows", new { Rows = this.Rows }).Count();
 
     /// <summary>
-    /// LIÇÃO: without a handler: read the epoch long and convert it by hand. The delta
+    /// Without a handler: read the epoch long and convert it by hand. The delta
     /// vs <c>QueryWithTypeHandler</c> = the handler's cost.
     /// </summary>
     [Benchmark]
@@ -194,7 +194,7 @@ public class DapperMapping : DapperBenchmarkBase
     }
 
     /// <summary>
-    /// LIÇÃO: direct DataReader; the floor of mapping cost.
+    /// Direct DataReader; the floor of mapping cost.
     /// </summary>
     [Benchmark]
     public int ManualReader()
@@ -222,7 +222,7 @@ public class DapperMapping : DapperBenchmarkBase
     }
 
     /// <summary>
-    /// LIÇÃO: IL.Emit POCO — same POCO as <c>QueryPoco</c>, built by a dynamic method that creates the
+    /// IL.Emit POCO — same POCO as <c>QueryPoco</c>, built by a dynamic method that creates the
     /// object with <c>Newobj</c> and calls the property setters directly on the reader's values.
     /// </summary>
     [Benchmark]

@@ -8,7 +8,7 @@ using Solribex.Infraestrutura.Dapper.DataAccess;
 namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 
 /// <summary>
-/// LIÇÃO: sweep of every insert strategy over every SQLite PRAGMA profile, with a single transaction
+/// Sweep of every insert strategy over every SQLite PRAGMA profile, with a single transaction
 /// or one commit per command.
 /// </summary>
 [Config(typeof(BenchmarkConfig))]
@@ -21,7 +21,7 @@ public class DapperMassiveSweep : DapperBenchmarkBase
     private string dbName = null!;
 
     /// <summary>
-    /// LIÇÃO: PRAGMA profiles applied to the connection, each built from SqliteOptions.Default.
+    /// PRAGMA profiles applied to the connection, each built from SqliteOptions.Default.
     /// </summary>
     public static IEnumerable<SqliteOptions> PragmaProfiles =>
     [
@@ -34,7 +34,7 @@ public class DapperMassiveSweep : DapperBenchmarkBase
     ];
 
     /// <summary>
-    /// LIÇÃO: all the insert strategies measured over all the PRAGMA profiles.
+    /// All the insert strategies measured over all the PRAGMA profiles.
     /// </summary>
     public static IEnumerable<PessoaInserter> Inserters =>
     [
@@ -49,7 +49,7 @@ public class DapperMassiveSweep : DapperBenchmarkBase
     [Benchmark(Baseline = true)]
     public int Insert()
     {
-        // LIÇÃO: One: a single transaction for all the inserts, run by the inserter.
+        // One: a single transaction for all the inserts, run by the inserter.
         // Autocommit: the inserter runs without a transaction, one commit per command.
         if (this.Transaction == TxMode.One)
         {

@@ -4,7 +4,7 @@ using Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper.Strategies;
 namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 
 /// <summary>
-/// LIÇÃO: multi-rows insert — many rows in a SINGLE SQL command, with parameterization, measured
+/// Multi-rows insert — many rows in a SINGLE SQL command, with parameterization, measured
 /// for different numbers of rows per command inside one transaction.
 /// Limited to 199 rows/command: 999 variables/command is the default of SQLITE_MAX_VARIABLE_NUMBER in
 /// SQLite &lt; 3.32.

@@ -6,7 +6,7 @@ using Solribex.Infraestrutura.Dapper.DataAccess;
 namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 
 /// <summary>
-/// LIÇÃO: the impact of the SQLite PRAGMA profiles and of the page size on Dapper POCO inserts,
+/// The impact of the SQLite PRAGMA profiles and of the page size on Dapper POCO inserts,
 /// one command per row (autocommit) versus all rows in one transaction. Each profile and page size
 /// uses its own database file.
 /// </summary>
@@ -23,13 +23,13 @@ public class DapperPragma : DapperBenchmarkBase
     public int Lenght { get; set; }
 
     /// <summary>
-    /// LIÇÃO: PageSize applied to the options of each profile.
+    /// PageSize applied to the options of each profile.
     /// </summary>
     [Params(4096, 16384)]
     public int PageSize { get; set; }
 
     /// <summary>
-    /// LIÇÃO: PRAGMA profiles, each built from SqliteOptions.Default; together with the PageSize the
+    /// PRAGMA profiles, each built from SqliteOptions.Default; together with the PageSize the
     /// Name gives each database its own file.
     /// </summary>
     public static IEnumerable<SqliteOptions> Profiles =>

@@ -9,10 +9,10 @@ using Solribex.Infraestrutura.APPBenchmark.Modelo.AgregadoVeiculoTeste;
 namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 
 /// <summary>
-/// Benchmark 1: gravacao e leitura de um <see cref="VeiculoTeste"/> (45 props) por Dapper UTILIZANDO CADA COLUNA,
+/// Gravacao e leitura de um <see cref="VeiculoTeste"/> (35 props) por Dapper UTILIZANDO CADA COLUNA,
 /// e o mesmo agregado armazenado como BLOB (<see cref="VeiculoSerializadoBanco"/>) e desserializado pelos formatos
-/// mapeados na Fase 11: JSON (reflection/source-gen), Solribex.Memory, Solribex.Pack, Solribex.Pack.Typeless e
-/// Solribex.Protobuf. 200 linhas; tabelas de escrita truncadas por iteracao.
+/// mapeados: JSON (reflection/source-gen), MemoryPack, MessagePack, MessagePack Typeless e
+/// protobuf-net. 200 linhas; tabelas de escrita truncadas por iteracao.
 /// </summary>
 [BenchmarkCategory("Dapper", "Serialization")]
 public class DapperSerialization : DapperBenchmarkBase

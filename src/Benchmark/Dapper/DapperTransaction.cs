@@ -8,7 +8,7 @@ using Solribex.Infraestrutura.Dapper.DataAccess;
 namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Dapper;
 
 /// <summary>
-/// Fase 25 sweep: transaction-scope strategies for Dapper inserts.
+/// Transaction-scope strategies for Dapper inserts.
 /// </summary>
 [Config(typeof(BenchmarkConfig))]
 [BenchmarkCategory("Dapper", "Transaction")]

@@ -16,7 +16,7 @@ using Dapper;
 namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Solribex;
 
 /// <summary>
-/// FASE 2.2: Diagnóstico de I/O PATTERNS no Solribex
+/// Diagnóstico de I/O PATTERNS no Solribex
 /// 
 /// Objetivo: Descobrir se Solribex perde em throughput porque:
 /// 1. Abre/fecha arquivo repetidamente (open/seek/close/flush por elemento)
@@ -128,7 +128,7 @@ public class SolribexIOPatterns : BenchmarkBase
 }
 
 /// <summary>
-/// FASE 2.2: Transaction PATTERNS - Como as syscalls se agrupam
+/// Transaction PATTERNS - Como as syscalls se agrupam
 /// 
 /// Compara padrões de transação:
 /// 1. Per-row flush (ruim)

@@ -14,7 +14,7 @@ using Solribex.Infraestrutura.Dapper.DataAccess;
 namespace Solribex.Infraestrutura.APPBenchmark.BenchmarkMobile.Dapper;
 
 /// <summary>
-/// PRÉ-REQUISITO MOBILE: sweep de PRAGMA <c>journal_mode</c> SOZINHO. Roda um banco separado por modo.
+/// Sweep de PRAGMA <c>journal_mode</c> SOZINHO. Roda um banco separado por modo.
 /// Também compara o insert autocommit (sem BEGIN/COMMIT manuais) para dimensioná-lo no cenário mobile.
 /// </summary>
 [Config(typeof(BenchmarkConfig))]
@@ -75,7 +75,7 @@ public class DapperPragmaJournalModeMobile : DapperBenchmarkBase
 }
 
 /// <summary>
-/// PRÉ-REQUISITO MOBILE: compara o insert via statement nativo (P/Invoke) com o loop Dapper
+/// Compara o insert via statement nativo (P/Invoke) com o loop Dapper
 /// numa transação, nas mesmas pragmas.
 /// </summary>
 [Config(typeof(BenchmarkConfig))]
@@ -131,7 +131,7 @@ public class DapperRawStatementMobile : DapperBenchmarkBase
 }
 
 /// <summary>
-/// PRÉ-REQUISITO REVISADO: compara o caminho Dapper padrão (<c>Connection.BeginTransaction()</c>)
+/// Compara o caminho Dapper padrão (<c>Connection.BeginTransaction()</c>)
 /// com um caminho explícito (<c>BEGIN DEFERRED/IMMEDIATE/EXCLUSIVE</c>, INSERTs, COMMIT).
 /// </summary>
 [Config(typeof(BenchmarkConfig))]

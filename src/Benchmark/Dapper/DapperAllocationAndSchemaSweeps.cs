@@ -261,8 +261,8 @@ public class DapperDoubleBuffering : DapperBenchmarkBase
             var slice = pessoas.GetRange(index, Math.Min(chunk, pessoas.Count - index));
             // A new inserter is created for each batch, and that allocation is included in the
             // measured time.
-            var serializer = new RawStatementInserter();
-            total += serializer.Insert(slice, connection, tx).GetAwaiter().GetResult();
+            var inserter = new RawStatementInserter();
+            total += inserter.Insert(slice, connection, tx).GetAwaiter().GetResult();
         }
 
         tx.Commit();

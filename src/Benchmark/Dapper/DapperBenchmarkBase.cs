@@ -19,7 +19,7 @@ public abstract class DapperBenchmarkBase : BenchmarkBase
 
     /// <summary>
     /// Opens a connection through SqliteDbFactory (re-creating the file first unless deleteExisting
-    /// or deleteFile is false; with createOrm, also creating the Pessoa table) and verifies the
+    /// or deleteFile is false; with createPessoaTable, also creating the Pessoa table) and verifies the
     /// effective journal_mode actually took effect. Options left out are SqliteOptions.Default.
     /// </summary>
     protected static (SqliteDbFactory Factory, SqliteConnection Connection) CreateConnection(
@@ -28,7 +28,7 @@ public abstract class DapperBenchmarkBase : BenchmarkBase
         bool mobile = false,
         bool deleteExisting = true,
         bool deleteFile = true,
-        bool createOrm = false)
+        bool createPessoaTable = false)
     {
         var factory = new SqliteDbFactory(new SqliteFilePathFactory(mobile), options ?? SqliteOptions.Default);
         // On mobile the root is null and SqliteFilePathFactory resolves the location instead of
@@ -39,7 +39,7 @@ public abstract class DapperBenchmarkBase : BenchmarkBase
 
         var connection = factory.CreateConnection(database, root);
         VerifyJournalMode(factory, connection, database);
-        if (createOrm) CreatePessoaTable(connection);
+        if (createPessoaTable) CreatePessoaTable(connection);
         return (factory, connection);
     }
 

@@ -97,17 +97,17 @@ public class DapperMapping : DapperBenchmarkBase
             typeof(DapperMapping).Module,
             skipVisibility: true);
         var il = method.GetILGenerator();
-        var reader = typeof(IDataRecord);
+        var recordType = typeof(IDataRecord);
 
         // new POCO + property (Id, Nome, Email, Idade, Estado).
         il.Emit(System.Reflection.Emit.OpCodes.Newobj, typeof(PessoaReadDefault).GetConstructor(Type.EmptyTypes)!);
         // Ordinals 0..4 must follow the column order of SqlSelect; reordering the SELECT breaks
         // this mapper but not the Dapper legs.
-        EmitProperty(il, reader, nameof(IDataRecord.GetInt32), 0, nameof(PessoaReadDefault.Id));
-        EmitProperty(il, reader, nameof(IDataRecord.GetString), 1, nameof(PessoaReadDefault.Nome));
-        EmitProperty(il, reader, nameof(IDataRecord.GetString), 2, nameof(PessoaReadDefault.Email));
-        EmitProperty(il, reader, nameof(IDataRecord.GetInt32), 3, nameof(PessoaReadDefault.Idade));
-        EmitProperty(il, reader, nameof(IDataRecord.GetString), 4, nameof(PessoaReadDefault.Estado));
+        EmitProperty(il, recordType, nameof(IDataRecord.GetInt32), 0, nameof(PessoaReadDefault.Id));
+        EmitProperty(il, recordType, nameof(IDataRecord.GetString), 1, nameof(PessoaReadDefault.Nome));
+        EmitProperty(il, recordType, nameof(IDataRecord.GetString), 2, nameof(PessoaReadDefault.Email));
+        EmitProperty(il, recordType, nameof(IDataRecord.GetInt32), 3, nameof(PessoaReadDefault.Idade));
+        EmitProperty(il, recordType, nameof(IDataRecord.GetString), 4, nameof(PessoaReadDefault.Estado));
         // After the last EmitProperty only the new object is left on the stack, and it is the
         // return value.
         il.Emit(System.Reflection.Emit.OpCodes.Ret);
@@ -115,7 +115,7 @@ public class DapperMapping : DapperBenchmarkBase
         return (Func<IDataReader, PessoaReadDefault>)method.CreateDelegate(typeof(Func<IDataReader, PessoaReadDefault>));
     }
 
-    private static void EmitProperty(System.Reflection.Emit.ILGenerator il, Type record, string readerMethod, int ordinal, string property)
+    private static void EmitProperty(System.Reflection.Emit.ILGenerator il, Type recordType, string readerMethod, int ordinal, string property)
     {
         // Dup keeps the new object on the stack: the setter call consumes one copy, the other is
         // left for the next property and for Ret.
@@ -123,7 +123,7 @@ public class DapperMapping : DapperBenchmarkBase
         il.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
         il.Emit(System.Reflection.Emit.OpCodes.Ldc_I4, ordinal);
         // Typed getters with no IsDBNull check, so a NULL in any column throws during the read.
-        il.Emit(System.Reflection.Emit.OpCodes.Callvirt, record.GetMethod(readerMethod)!);
+        il.Emit(System.Reflection.Emit.OpCodes.Callvirt, recordType.GetMethod(readerMethod)!);
         il.Emit(System.Reflection.Emit.OpCodes.Callvirt, typeof(PessoaReadDefault).GetProperty(property)!.SetMethod!);
     }
 

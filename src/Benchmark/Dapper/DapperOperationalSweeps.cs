@@ -18,7 +18,7 @@ public class DapperGcLatencyModes : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DGL_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "gc_latency" }, createOrm: false);
+        var (_, conn) = CreateConnection("DGL_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "gc_latency" }, createPessoaTable: false);
         connection = conn;
         CreatePessoaTable(connection);
         pessoas = CreatePessoas(Lenght);
@@ -69,7 +69,7 @@ public class DapperIntegrityCheck : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DIC_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "integrity" }, createOrm: false);
+        var (_, conn) = CreateConnection("DIC_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "integrity" }, createPessoaTable: false);
         connection = conn;
         CreatePessoaTable(connection);
         Seed(connection, Lenght);
@@ -107,7 +107,7 @@ public class DapperBackupStrategies : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DBS_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "backup" }, createOrm: false);
+        var (_, conn) = CreateConnection("DBS_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "backup" }, createPessoaTable: false);
         connection = conn;
         CreatePessoaTable(connection);
         Seed(connection, Lenght);
@@ -154,7 +154,7 @@ public class DapperSchemaMigrations : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DSM_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "migration" }, createOrm: false);
+        var (_, conn) = CreateConnection("DSM_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "migration" }, createPessoaTable: false);
         connection = conn;
         CreatePessoaTable(connection);
         Seed(connection, Lenght);
@@ -187,7 +187,7 @@ public class DapperFsyncLatency : DapperBenchmarkBase
     {
         // One file per synchronous level, so the three runs never share durability settings or
         // data.
-        var (_, conn) = CreateConnection("DFL_" + Synchronous + ".db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Synchronous = this.Synchronous, Name = this.Synchronous }, createOrm: false);
+        var (_, conn) = CreateConnection("DFL_" + Synchronous + ".db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Synchronous = this.Synchronous, Name = this.Synchronous }, createPessoaTable: false);
         connection = conn;
         connection.Execute("create table if not exists Test (Id int primary key, Data text)");
     }
@@ -227,7 +227,7 @@ public class DapperOrmSpectrum : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DOS_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "orm_spectrum" }, createOrm: false);
+        var (_, conn) = CreateConnection("DOS_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "orm_spectrum" }, createPessoaTable: false);
         connection = conn;
         CreatePessoaTable(connection);
         pessoas = CreatePessoas(Lenght);

@@ -35,7 +35,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Solribex
         private static int cont;
         private RepositorioVeiculoTesteSolribex repositorioVeiculoTeste;
         private RepositorioPessoaSolribex repositorioPessoa;
-        private UnitOfWorkFactory unitOfWork;
+        private UnitOfWorkFactory unitOfWorkFactory;
         private Bus bus;
         private SynchronizationContext synchronizationContext;
         private DisposableContainer disposableContainer;
@@ -62,7 +62,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Solribex
             Container container = new BenchmarckContainerBuilder(IsMobile).Build();
             repositorioPessoa = container.Resolve<RepositorioPessoaSolribex>();
             repositorioVeiculoTeste = container.Resolve<RepositorioVeiculoTesteSolribex>();
-            unitOfWork = container.Resolve<UnitOfWorkFactory>();
+            unitOfWorkFactory = container.Resolve<UnitOfWorkFactory>();
             repositorioVeiculoTeste.CriarEstrutura().GetAwaiter().GetResult();
             repositorioPessoa.CriarEstrutura().GetAwaiter().GetResult();
             bus = container.Resolve<Bus>();
@@ -146,7 +146,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Solribex
         [Benchmark]
         public async Task CriarPessoaTransactionOne()
         {
-            using UnitOfWork unitOfWork = this.unitOfWork.Create();
+            using UnitOfWork unitOfWork = this.unitOfWorkFactory.Create();
             await unitOfWork.Begin().NoSync();
             for (int i = 0; i < Lenght; i++)
             {
@@ -158,7 +158,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Solribex
         [Benchmark]
         public async Task CriarVeiculoTransactionOne()
         {
-            using UnitOfWork unitOfWork = this.unitOfWork.Create();
+            using UnitOfWork unitOfWork = this.unitOfWorkFactory.Create();
             await unitOfWork.Begin().NoSync();
             for (int i = 0; i < Lenght; i++)
             {
@@ -173,7 +173,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Solribex
         {
             for (int i = 0; i < Lenght; i++)
             {
-                using UnitOfWork unitOfWork = this.unitOfWork.Create();
+                using UnitOfWork unitOfWork = this.unitOfWorkFactory.Create();
                 await unitOfWork.Begin().NoSync();
                 AgregadoPessoa.Pessoa pessoa = CriarPessoa();
                 await repositorioPessoa.Adicionar(pessoa, unitOfWork.Context).NoSync();
@@ -185,7 +185,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark.Solribex
         {
             for (int i = 0; i < Lenght; i++)
             {
-                using UnitOfWork unitOfWork = this.unitOfWork.Create();
+                using UnitOfWork unitOfWork = this.unitOfWorkFactory.Create();
                 await unitOfWork.Begin().NoSync();
                 VeiculoTeste veiculo = CriarVeiculo();
                 await repositorioVeiculoTeste.Adicionar(veiculo, unitOfWork.Context).NoSync();

@@ -118,14 +118,14 @@ public class DapperRawStatementMobile : DapperBenchmarkBase
     public int DapperLoop()
     {
         int result = 0;
-        using SqliteTransaction itx = connection.BeginTransaction();
+        using SqliteTransaction tx = connection.BeginTransaction();
         // The SQL string and transaction are the same on every row, so Dapper reuses its cached
         // command setup after the first call.
         foreach (PessoaBanco pessoa in pessoas)
             result += connection.Execute(
                 "insert into Pessoa (Id, Nome, Email, Idade, Estado) " +
-                "values (@Id, @Nome, @Email, @Idade, @Estado)", pessoa, itx);
-        itx.Commit();
+                "values (@Id, @Nome, @Email, @Idade, @Estado)", pessoa, tx);
+        tx.Commit();
         return result;
     }
 }

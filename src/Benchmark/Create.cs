@@ -122,7 +122,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark
             for (int i = 0; i < Lenght; i++)
             {
                 VeiculoTeste veiculo = CriarVeiculo();
-                repositorioLiteJson!.Adicionar(veiculo);
+                repositorioLiteJson.Adicionar(veiculo);
             }
         }
         [Benchmark]
@@ -146,7 +146,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark
             for (int i = 0; i < Lenght; i++)
             {
                 VeiculoTeste veiculo = CriarVeiculo();
-                await repositorioLiteJson!.Adicionar(veiculo, unitOfWork.Context).NoSync();
+                await repositorioLiteJson.Adicionar(veiculo, unitOfWork.Context).NoSync();
             }
             unitOfWork.Commit();
         }
@@ -171,7 +171,7 @@ namespace Solribex.Infraestrutura.APPBenchmark.Benchmark
             {
                 await unitOfWork.Begin().NoSync();
                 VeiculoTeste veiculo = CriarVeiculo();
-                await repositorioLiteJson!.Adicionar(veiculo, unitOfWork.Context).NoSync();
+                await repositorioLiteJson.Adicionar(veiculo, unitOfWork.Context).NoSync();
                 unitOfWork.Commit();
             }
         }

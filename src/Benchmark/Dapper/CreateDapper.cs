@@ -56,12 +56,12 @@ public class CreateDapper: BenchmarkBase
 
             var container = builder.Build();
 
-            db = (SqliteConnection)container.Resolve<SqliteConnection>();
-            dbFactory = (SqliteDbFactory)container.Resolve<SqliteDbFactory>();
-            repositorioPessoa = (RepositorioPessoaDapper)container.Resolve<RepositorioPessoaDapper>();
-            repositorioVeiculo = (RepositorioVeiculoDapper)container.Resolve<RepositorioVeiculoDapper>();
+            db = container.Resolve<SqliteConnection>();
+            dbFactory = container.Resolve<SqliteDbFactory>();
+            repositorioPessoa = container.Resolve<RepositorioPessoaDapper>();
+            repositorioVeiculo = container.Resolve<RepositorioVeiculoDapper>();
 
-            dapperUoW = (DapperUnitOfWorkFactory)container.Resolve<DapperUnitOfWorkFactory>();
+            dapperUoW = container.Resolve<DapperUnitOfWorkFactory>();
 
             // Tables must exist before any benchmark runs. The async creation is blocked on here
             // because GlobalSetup is synchronous.
@@ -215,7 +215,6 @@ public class CreateDapper: BenchmarkBase
     Pessoa CriarPessoa()
     {
         // Incremented once, so the name, the email and the age all carry the new id.
-        var pessoa = new Pessoa(new IdentidadePessoa(++id), $"Pessoa {id}", $"email_{id}@email.com", id, "SP");
-        return pessoa;
+        return new Pessoa(new IdentidadePessoa(++id), $"Pessoa {id}", $"email_{id}@email.com", id, "SP");
     }
 }

@@ -80,8 +80,6 @@ public class DapperCommandFlags : DapperBenchmarkBase
     [Benchmark]
     public async Task<int> QueryUnbufferedAsync()
     {
-        var command = new CommandDefinition(SqlSelect, flags: CommandFlags.None);
-
         int total = 0;
         // Rows are streamed one at a time and counted without being kept in a list.
         await foreach (PessoaBanco row in connection.QueryUnbufferedAsync<PessoaBanco>(

@@ -43,7 +43,7 @@ public class DapperGcCollectStrategy : DapperBenchmarkBase
         {
             total += global::Dapper.SqlMapper.Execute(connection,
                 "insert into Pessoa (Id, Nome, Email, Idade, Estado) values (@Id, @Nome, @Email, @Idade, @Estado)",
-                pessoas[i], transaction)!;
+                pessoas[i], transaction);
 
             // The i > 0 test skips index 0, since 0 % n is always 0. With 2000 rows and every 200,
             // it collects at 200, 400 … 1800, nine times in all.

@@ -55,20 +55,17 @@ public class DapperMassiveSweep : DapperBenchmarkBase
         {
             // In One mode the inserter gets the transaction and commits nothing itself; the commit
             // below covers every row at once.
-            var result = 0;
             using var tx = this.connection.BeginTransaction();
             // The inserter is async; blocking on GetResult keeps the benchmark synchronous so both
             // modes return a plain int.
-            result = this.Inserter.Insert(this.pessoas, this.connection, tx).GetAwaiter().GetResult();
+            var result = this.Inserter.Insert(this.pessoas, this.connection, tx).GetAwaiter().GetResult();
             tx.Commit();
             return result;
         }
 
         // In Autocommit mode the chosen Inserter runs with no transaction, so each of its commands
         // commits on its own.
-        var totalSync = this.Inserter.Insert(this.pessoas, this.connection, null!).GetAwaiter().GetResult();
-
-        return totalSync;
+        return this.Inserter.Insert(this.pessoas, this.connection, null!).GetAwaiter().GetResult();
     }
 
     [GlobalSetup]

@@ -18,8 +18,7 @@ public class DapperGcLatencyModes : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DGL_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "gc_latency" }, createPessoaTable: false);
-        connection = conn;
+        (_, connection) = CreateConnection("DGL_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "gc_latency" }, createPessoaTable: false);
         CreatePessoaTable(connection);
         pessoas = CreatePessoas(Lenght);
     }
@@ -69,8 +68,7 @@ public class DapperIntegrityCheck : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DIC_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "integrity" }, createPessoaTable: false);
-        connection = conn;
+        (_, connection) = CreateConnection("DIC_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "integrity" }, createPessoaTable: false);
         CreatePessoaTable(connection);
         Seed(connection, Lenght);
     }
@@ -107,8 +105,7 @@ public class DapperBackupStrategies : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DBS_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "backup" }, createPessoaTable: false);
-        connection = conn;
+        (_, connection) = CreateConnection("DBS_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "backup" }, createPessoaTable: false);
         CreatePessoaTable(connection);
         Seed(connection, Lenght);
         // Assumes CreateConnection placed the file in the current directory under this name.
@@ -154,8 +151,7 @@ public class DapperSchemaMigrations : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DSM_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "migration" }, createPessoaTable: false);
-        connection = conn;
+        (_, connection) = CreateConnection("DSM_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Local, Name = "migration" }, createPessoaTable: false);
         CreatePessoaTable(connection);
         Seed(connection, Lenght);
     }
@@ -187,8 +183,7 @@ public class DapperFsyncLatency : DapperBenchmarkBase
     {
         // One file per synchronous level, so the three runs never share durability settings or
         // data.
-        var (_, conn) = CreateConnection("DFL_" + Synchronous + ".db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Synchronous = this.Synchronous, Name = this.Synchronous }, createPessoaTable: false);
-        connection = conn;
+        (_, connection) = CreateConnection("DFL_" + Synchronous + ".db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Synchronous = this.Synchronous, Name = this.Synchronous }, createPessoaTable: false);
         connection.Execute("create table if not exists Test (Id int primary key, Data text)");
     }
 
@@ -227,8 +222,7 @@ public class DapperOrmSpectrum : DapperBenchmarkBase
     [GlobalSetup]
     public void Setup()
     {
-        var (_, conn) = CreateConnection("DOS_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "orm_spectrum" }, createPessoaTable: false);
-        connection = conn;
+        (_, connection) = CreateConnection("DOS_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "orm_spectrum" }, createPessoaTable: false);
         CreatePessoaTable(connection);
         pessoas = CreatePessoas(Lenght);
     }

@@ -20,8 +20,8 @@ public class DapperPragmaJournalMode : DapperBenchmarkBase
     [GlobalSetup] public void Setup()
     {
         var opts = SqliteOptions.Default with { Profile=SqlitePragmaProfile.Default, JournalMode=JournalMode, Name=JournalMode };
-        var (f,c) = CreateConnection("DJM_" + JournalMode + ".db", opts, false);
-        factory=f; connection=c; CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
+        (factory, connection) = CreateConnection("DJM_" + JournalMode + ".db", opts, false);
+        CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
     }
     [IterationSetup] public void IterationSetup() => TruncatePessoaTable(connection);
     [GlobalCleanup] public void Cleanup() => DiscardConnection(factory, connection, "DJM_" + JournalMode + ".db", false);
@@ -48,8 +48,8 @@ public class DapperPragmaMmapSize : DapperBenchmarkBase
     {
         string label = MmapSize==0 ? "mmap_off" : $"mmap_{MmapSize/1048576}MB";
         var opts = SqliteOptions.Default with { Profile=SqlitePragmaProfile.Default, MmapSize=MmapSize, Name=label };
-        var (f,c) = CreateConnection($"DMM_{MmapSize}.db", opts, false);
-        factory=f; connection=c; CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
+        (factory, connection) = CreateConnection($"DMM_{MmapSize}.db", opts, false);
+        CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
     }
     [IterationSetup] public void IterationSetup() => TruncatePessoaTable(connection);
     [GlobalCleanup] public void Cleanup() => DiscardConnection(factory, connection, $"DMM_{MmapSize}.db", false);
@@ -74,8 +74,8 @@ public class DapperPragmaPageSize : DapperBenchmarkBase
     [GlobalSetup] public void Setup()
     {
         var opts = SqliteOptions.Default with { Profile=SqlitePragmaProfile.Default, PageSize=PageSize, Name=$"ps_{PageSize}" };
-        var (f,c) = CreateConnection($"DPS_{PageSize}.db", opts, false);
-        factory=f; connection=c; CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
+        (factory, connection) = CreateConnection($"DPS_{PageSize}.db", opts, false);
+        CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
     }
     [IterationSetup] public void IterationSetup() => TruncatePessoaTable(connection);
     [GlobalCleanup] public void Cleanup() => DiscardConnection(factory, connection, $"DPS_{PageSize}.db", false);
@@ -98,8 +98,8 @@ public class DapperPragmaCacheSize : DapperBenchmarkBase
     [GlobalSetup] public void Setup()
     {
         var opts = SqliteOptions.Default with { Profile=SqlitePragmaProfile.Default, CacheSize=CacheSize, Name=$"cache_{Math.Abs(CacheSize)/1000}MB" };
-        var (f,c) = CreateConnection($"DCS_{CacheSize}.db", opts, false);
-        factory=f; connection=c; CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
+        (factory, connection) = CreateConnection($"DCS_{CacheSize}.db", opts, false);
+        CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
     }
     [IterationSetup] public void IterationSetup() => TruncatePessoaTable(connection);
     [GlobalCleanup] public void Cleanup() => DiscardConnection(factory, connection, $"DCS_{CacheSize}.db", false);
@@ -123,8 +123,8 @@ public class DapperPragmaLockingMode : DapperBenchmarkBase
     [GlobalSetup] public void Setup()
     {
         var opts = SqliteOptions.Default with { Profile=SqlitePragmaProfile.Default, LockingMode=LockingMode, Name=LockingMode };
-        var (f,c) = CreateConnection("DLM_" + LockingMode + ".db", opts, false);
-        factory=f; connection=c; CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
+        (factory, connection) = CreateConnection("DLM_" + LockingMode + ".db", opts, false);
+        CreatePessoaTable(connection); pessoas=CreatePessoas(Lenght, seed:1);
     }
     [IterationSetup] public void IterationSetup() => TruncatePessoaTable(connection);
     [GlobalCleanup] public void Cleanup() => DiscardConnection(factory, connection, "DLM_" + LockingMode + ".db", false);

@@ -23,8 +23,7 @@ public class DapperPragmaSweep : DapperBenchmarkBase
     public void Setup()
     {
         var opts = SqliteOptions.Default with { Profile = SqlitePragmaProfile.Default, Synchronous = Synchronous, JournalMode = JournalMode, Name = Synchronous + "_" + JournalMode };
-        var (f, c) = CreateConnection($"DPS_{Synchronous}_{JournalMode}.db", opts, deleteExisting: false);
-        factory = f; connection = c;
+        (factory, connection) = CreateConnection($"DPS_{Synchronous}_{JournalMode}.db", opts, deleteExisting: false);
         CreatePessoaTable(connection);
         pessoas = CreatePessoas(Lenght, seed: 1);
     }
@@ -38,10 +37,8 @@ public class DapperPragmaSweep : DapperBenchmarkBase
     [Benchmark(Baseline = true)]
     public int InsertRawOne()
     {
-        var total = 0;
         using var tx = connection.BeginTransaction();
-        var r = new RawStatementInserter().Insert(pessoas, connection, tx).GetAwaiter().GetResult();
-        total += r;
+        var total = new RawStatementInserter().Insert(pessoas, connection, tx).GetAwaiter().GetResult();
         tx.Commit();
         return total;
     }

@@ -19,8 +19,7 @@ public class DapperCteGroupBySweep : DapperBenchmarkBase
     {
         // Each sweep class uses its own database file, so setup for one class never touches rows
         // seeded by another.
-        var (_, conn) = CreateConnection("DCG_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "cte_groupby" }, createPessoaTable: false);
-        connection = conn;
+        (_, connection) = CreateConnection("DCG_sweep.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "cte_groupby" }, createPessoaTable: false);
         CreatePessoaTable(connection);
         Seed(connection, Lenght);
     }
@@ -69,8 +68,7 @@ public class DapperThreadedSort : DapperBenchmarkBase
     public void Setup()
     {
         // The file name includes ThreadCount, so the 0 and 4 runs each seed their own database.
-        var (_, conn) = CreateConnection($"DTS_{ThreadCount}.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "threads" }, createPessoaTable: false);
-        connection = conn;
+        (_, connection) = CreateConnection($"DTS_{ThreadCount}.db", SqliteOptions.Default with { Profile = SqlitePragmaProfile.Benchmark, Name = "threads" }, createPessoaTable: false);
         CreatePessoaTable(connection);
         Seed(connection, Lenght);
         if (ThreadCount > 0) connection.Execute($"PRAGMA threads={ThreadCount}");

@@ -69,7 +69,7 @@ public class DapperTransaction : DapperBenchmarkBase
         foreach (PessoaBanco pessoa in pessoas)
         {
             using SqliteTransaction transaction = connection.BeginTransaction();
-            total += global::Dapper.SqlMapper.Execute(connection, Sql, pessoa, transaction)!;
+            total += global::Dapper.SqlMapper.Execute(connection, Sql, pessoa, transaction);
             transaction.Commit();
         }
 
@@ -86,7 +86,7 @@ public class DapperTransaction : DapperBenchmarkBase
         using SqliteTransaction transaction = connection.BeginTransaction();
         foreach (PessoaBanco pessoa in pessoas)
         {
-            total += global::Dapper.SqlMapper.Execute(connection, Sql, pessoa, transaction)!;
+            total += global::Dapper.SqlMapper.Execute(connection, Sql, pessoa, transaction);
         }
 
         transaction.Commit();
@@ -103,7 +103,7 @@ public class DapperTransaction : DapperBenchmarkBase
         using SqliteTransaction transaction = connection.BeginTransaction(System.Data.IsolationLevel.Unspecified, false);
         foreach (PessoaBanco pessoa in pessoas)
         {
-            total += global::Dapper.SqlMapper.Execute(connection, Sql, pessoa, transaction)!;
+            total += global::Dapper.SqlMapper.Execute(connection, Sql, pessoa, transaction);
         }
 
         transaction.Commit();
@@ -127,7 +127,7 @@ public class DapperTransaction : DapperBenchmarkBase
                 global::Dapper.SqlMapper.Execute(connection, $"savepoint sp{i / 100}", null, transaction);
             }
 
-            total += global::Dapper.SqlMapper.Execute(connection, Sql, pessoas[i], transaction)!;
+            total += global::Dapper.SqlMapper.Execute(connection, Sql, pessoas[i], transaction);
 
             // The final group may hold fewer than 100 rows: with 2050 rows, sp20 opens at i = 2000
             // and is released at i = 2049.

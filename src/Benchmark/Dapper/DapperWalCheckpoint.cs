@@ -51,7 +51,7 @@ public class DapperWalCheckpoint : DapperBenchmarkBase
             using SqliteTransaction transaction = connection.BeginTransaction();
             for (var i = start; i < end; i++)
             {
-                total += connection.Execute(Sql, pessoas[i], transaction)!;
+                total += connection.Execute(Sql, pessoas[i], transaction);
             }
 
             transaction.Commit();

@@ -71,12 +71,12 @@ namespace Solribex.Infraestrutura.APPBenchmark.BenchmarkMobile.Lite
             // all work against the same resolved LiteDatabase.
             Container container = new BenchmarckContainerBuilder(true).Build();
 
-            liteDb = container.Resolve<LiteDatabase>()!;
-            repositorioVeiculoLite = container.Resolve<RepositorioVeiculoLite>()!;
-            repositorioVeiculoSolribex = container.Resolve<RepositorioVeiculoLiteSolribex>()!;
-            repositorioVeiculoPack = container.Resolve<RepositorioVeiculoLitePack>()!;
-            repositorioVeiculoProto = container.Resolve<RepositorioVeiculoLiteProto>()!;
-            liteUoW = container.Resolve<LiteUnitOfWorkFactory>()!;
+            liteDb = container.Resolve<LiteDatabase>();
+            repositorioVeiculoLite = container.Resolve<RepositorioVeiculoLite>();
+            repositorioVeiculoSolribex = container.Resolve<RepositorioVeiculoLiteSolribex>();
+            repositorioVeiculoPack = container.Resolve<RepositorioVeiculoLitePack>();
+            repositorioVeiculoProto = container.Resolve<RepositorioVeiculoLiteProto>();
+            liteUoW = container.Resolve<LiteUnitOfWorkFactory>();
 
         }
 
